@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ChangeScene : MonoBehaviour {
+    #region unity functions
+    void Awake() {
+    }
+    #endregion
+}
