@@ -12,7 +12,11 @@ public class Config : MonoBehaviour {
 
     public static void SetupLanguage(Language uselanguage)
     {
-
+        // set before LocalizationManager.Awake picks the start language
+        GameObject go = new GameObject("LocalizationManager");
+        go.SetActive(false);
+        go.AddComponent<LocalizationManager>().CurrentLanguage = uselanguage;
+        go.SetActive(true);
     }
     
 }

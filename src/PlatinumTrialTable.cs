@@ -57,6 +57,6 @@ public class PlatinumTrialTable : TableBase
     public bool IsPlatinumTrialArea(int p_areaId)
     {
         PlatinumTrialData platinumTrialData = listTableData.Find(x => x.areaId == p_areaId);
-        return null == platinumTrialData ? true : false;
+        return null == platinumTrialData ? false : true;
     }
 }

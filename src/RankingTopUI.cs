@@ -256,7 +256,7 @@ public class RankingTopUI : ZalvanoUIBase
             if (!isSuccess)
             {
                 Debug.LogError("UpdateUserInfo fail...retry count:" + retryCount);
-                Invoke("StartRankingRegistered", 5f);
+                Invoke("RankingRegistered", 5f);
             }
             else
             {
@@ -613,7 +613,7 @@ public class RankingTopUI : ZalvanoUIBase
             ItemData data = itemTable[trialRewardData.itemids[i]];
             textRewradCounts[i].text = string.Format(countTemp, trialRewardData.counts[i].ToString());
 
-            bool needResize = data.category < ITEM_CATEGORY.STONE;
+            bool needResize = data.category < ItemCategory.diamond;
 
             // 雑にアイコンだけロード
             ResourceManager.instance.Load(path + data.icon,

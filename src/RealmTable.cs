@@ -89,6 +89,6 @@ public class RealmTable : TableBase
     public bool IsRealmArea(int p_areaId)
     {
         RealmData realmData = listTableData.Find(x => x.areaId == p_areaId);
-        return null == realmData ? true : false;
+        return null == realmData ? false : true;
     }
 }

@@ -150,7 +150,7 @@ public class SettingsUI : ZalvanoUIBase
         {
             GameObject go = content.GetChild(i).gameObject;
 
-            bool isHiddenWebGamer = LocalizationManager.instance.CurrentLanguage != LocalizationManager.Language.zh
+            bool isHiddenWebGamer = LocalizationManager.instance.CurrentLanguage != Language.Chinese_TW
                 && go.name == "item_web_gamer";
 
             if (!isHiddenWebGamer && !go.name.Contains("debug"))

@@ -329,6 +329,7 @@ public class ShopChestUI : ZalvanoUIBase {
         if (ZalvanoPlayerData.instance.Violet < ZalvanoDefineScriptableObject.instance.gachaCost) {
             canTouch = true;
             OnClickCloseBtn();
+            return;
         }
 
         chest_layout2.gameObject.SetActive(false);

@@ -211,7 +211,7 @@ public class ShopPackWindowUI : ZalvanoUIBase {
                         layouts[1].SetActive(false);
                         UIManager.instance.OpenUI<ShopChestUI>("UI/ui_chest", (ShopChestUI ui) => {
                             EventManager.instance.SendEvent(EventManager.EventID.UpdateVioletAmountWindow, false);
-                            ui.Setup(isTutorial: true, rank: 1, closeCb: UiChestCloseCb);
+                            ui.Setup(p_isTutorial: true, p_groupId: 1, p_cb: UiChestCloseCb);
                             isClick = false;
                         }, UIManager.TransferEffect.FADE, faceMoveOut: false);
                     }
@@ -241,7 +241,7 @@ public class ShopPackWindowUI : ZalvanoUIBase {
                         layouts[1].SetActive(false);
                         UIManager.instance.OpenUI<ShopChestUI>("UI/ui_chest", (ShopChestUI ui) => {
                             EventManager.instance.SendEvent(EventManager.EventID.UpdateVioletAmountWindow, false);
-                            ui.Setup(isTutorial: false, rank: 1, closeCb: UiChestCloseCb);
+                            ui.Setup(p_isTutorial: false, p_groupId: 1, p_cb: UiChestCloseCb);
                             isClick = false;
                         }, UIManager.TransferEffect.FADE, faceMoveOut: false);
                     }
@@ -274,7 +274,7 @@ public class ShopPackWindowUI : ZalvanoUIBase {
                         layouts[1].SetActive(false);
                         UIManager.instance.OpenUI<ShopChestUI>("UI/ui_chest", (ShopChestUI ui) => {
                             EventManager.instance.SendEvent(EventManager.EventID.UpdateVioletAmountWindow, false);
-                            ui.Setup(isTutorial: false, rank: 2, closeCb: UiChestCloseCb);
+                            ui.Setup(p_isTutorial: false, p_groupId: 2, p_cb: UiChestCloseCb);
                             isClick = false;
                         }, UIManager.TransferEffect.FADE, faceMoveOut: false);
                     }
@@ -406,10 +406,10 @@ public class ShopPackWindowUI : ZalvanoUIBase {
     public void OnClickOpenChestPorportionUI() {
         UIManager.instance.OpenUI<ChestProportionUI>("UI/ui_chestProportion", (ChestProportionUI ui) => {
             if (tmpShopData.id == "costViolet") {
-                ui.Setup(rank: 1);
+                ui.Setup(p_groupId: 1);
             }
             else {
-                ui.Setup(rank: 2);
+                ui.Setup(p_groupId: 2);
             }
         }, UIManager.TransferEffect.FADE, false);
     }

@@ -61,10 +61,10 @@ public class ShopVioletItemUI : MonoBehaviour
 
         switch (data.tag)
         {
-            case ShopVioletDataTag.hot:
+            case ShopVioletDataTag.Pop:
                 tagHot.SetActive(true);
                 break;
-            case ShopVioletDataTag.sale:
+            case ShopVioletDataTag.Best:
                 tagSale.SetActive(true);
                 break;
             default:

@@ -1,0 +1,8 @@
+public enum BattleAnimEvent
+{
+    SkillMultiple,
+    SkillCheckMobDie,
+    SkillEnd,
+    PartnerAtkMultiple,
+    PartnerAtkEnd,
+}

@@ -1,0 +1,10 @@
+public enum CharacterID
+{
+    Zalvano,
+    Magaleta,
+    Hugo,
+    Sophie,
+    William,
+    Polilou,
+    NONE,
+}

@@ -1,0 +1,5 @@
+public enum DropgroupType
+{
+    none,
+    normal,
+}

@@ -1,0 +1,22 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// 戰鬥用的表格, 讀取時保留每一列的欄位
+/// </summary>
+public class IndexDialogTable : TableBase
+{
+    public const string TABLE_NAME = "indexDialog";
+
+    public Dictionary<string, Dictionary<string, string>> dicTableData = new Dictionary<string, Dictionary<string, string>>();
+
+    public override void Setup(Dictionary<string, Dictionary<string, string>> dicTableObj)
+    {
+        foreach (var iter in dicTableObj)
+        {
+            dicTableData[iter.Key] = iter.Value;
+        }
+
+        Debug.LogFormat("Setup: IndexDialogTable dicTableData.Count={0}", dicTableData.Count);
+    }
+}

@@ -1,0 +1,6 @@
+public enum QuestCategory
+{
+    area,
+    level,
+    mob,
+}

@@ -1,0 +1,7 @@
+public enum RewardIndex
+{
+    FIRST,
+    SECOND,
+    THIRD,
+    COUNT,
+}

@@ -1,0 +1,8 @@
+public enum RuneEffectType
+{
+    none,
+    power,
+    time,
+    cost,
+    cd,
+}

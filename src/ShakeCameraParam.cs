@@ -1,0 +1,6 @@
+public enum ShakeCameraParam
+{
+    Low,
+    Medium,
+    High,
+}

@@ -1,0 +1,6 @@
+public enum WeaponCategory
+{
+    sword,
+    spear,
+    staff,
+}

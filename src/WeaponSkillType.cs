@@ -1,0 +1,6 @@
+public enum WeaponSkillType
+{
+    none,
+    atk,
+    sp,
+}

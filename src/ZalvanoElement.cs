@@ -1,0 +1,9 @@
+public enum ZalvanoElement
+{
+    none,
+    fire,
+    ice,
+    wind,
+    holy,
+    dark,
+}

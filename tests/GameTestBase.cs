@@ -1,0 +1,49 @@
+using System;
+using UnityEngine;
+
+// Each test class starts from a fresh engine, an empty save and loaded localization.
+public abstract class GameTestBase : IDisposable {
+    public const float FRAME = 1f / 45f;
+
+    protected GameTestBase() {
+        EngineHost.Reset();
+        ZalvanoPlayerData.ResetPlayerPrefs();
+        Frames(() => LocalizationManager.instance.IsInitialized);
+    }
+
+    public virtual void Dispose() {
+        EngineHost.Reset();
+    }
+
+    protected static void Frames(int count = 1) {
+        for (int i = 0; i < count; i++) {
+            EngineHost.RunFrame(FRAME);
+        }
+    }
+
+    protected static void Seconds(float seconds) {
+        Frames((int)Math.Ceiling(seconds / FRAME));
+    }
+
+    // runs frames until the condition holds (at most 600 frames)
+    protected static void Frames(Func<bool> until) {
+        for (int i = 0; i < 600 && !until(); i++) {
+            EngineHost.RunFrame(FRAME);
+        }
+        Xunit.Assert.True(until(), "condition not reached in 600 frames");
+    }
+
+    // opens a screen as its caller does and runs a frame so that it is set up
+    protected static T Open<T>(string path, Action<T> setup = null) where T : ZalvanoUIBase {
+        T screen = null;
+        UIManager.instance.OpenUI<T>(path, (ui) => {
+            screen = ui;
+            if (setup != null) {
+                setup(ui);
+            }
+        });
+        Frames(() => screen != null);
+        Frames(1);
+        return screen;
+    }
+}
