@@ -5,6 +5,11 @@ using UnityEngine;
 public abstract class GameTestBase : IDisposable {
     public const float FRAME = 1f / 45f;
 
+    // saves of the tests stay out of the player's folder
+    static GameTestBase() {
+        Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", System.IO.Path.Combine(AppContext.BaseDirectory, "persistent"));
+    }
+
     protected GameTestBase() {
         EngineHost.Reset();
         ZalvanoPlayerData.ResetPlayerPrefs();

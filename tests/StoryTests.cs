@@ -202,6 +202,28 @@ public class StoryTests : GameTestBase {
     }
 
     [Fact]
+    public void MapSelect_MapInProgressInARealmLeavesTheRealm() {
+        MapData second = TableManager.instance.GetLoadedTable<MapTable>("map").dicTableData[2];
+        ZalvanoPlayerData.instance.ClearMap = 1L << 1;
+        ZalvanoPlayerData.instance.CurrentAreaID = 101;
+        ZalvanoPlayerData.instance.SelectRealmIdx = 0;
+        ZalvanoPlayerData.instance.LastAreaID = second.areaid;
+        ZalvanoPlayerData.instance.LastAreaProgress = 4;
+
+        MainStoryUI ui = Open<MainStoryUI>("UI/ui_main_story", (s) => s.Setup(GameDifficulty.normal));
+        Frames(2);
+        MainStoryUiUnit unit = ui.content.GetComponentsInChildren<MainStoryUiUnit>()[1];
+        Assert.True(unit.objProgress[(int)MainStoryUiUnit.ClearProgress.ING].activeSelf);
+
+        unit.OnClickBanner();
+        Frames(() => SceneManager.instance.CurrentSceneName == "Battle");
+        Assert.Empty(Screens<CommonInfoUI>());
+        Assert.Equal(second.areaid, ZalvanoPlayerData.instance.CurrentAreaID);
+        Assert.Equal(-1, ZalvanoPlayerData.instance.SelectRealmIdx);
+        Assert.Equal(4, ZalvanoPlayerData.instance.LastAreaProgress);
+    }
+
+    [Fact]
     public void MapSelect_HardTabStaysLockedUntilTheLastNormalMapIsCleared() {
         MapTable mapTable = TableManager.instance.GetLoadedTable<MapTable>("map");
         MainStoryUI ui = Open<MainStoryUI>("UI/ui_main_story", (s) => s.Setup(GameDifficulty.normal));

@@ -1,4 +1,4 @@
-// Does the engine's part for the boot scene: loads it with its objects (BootupScene, Config),
+// Does the engine's part for the boot scene: loads it with its objects (BootupScene, Config, AdsManager, IAPManager),
 // runs frames until the first scene change has finished, prints the log and exits.
 // Settings are the stand-ins' environment variables (see the README).
 using System;
@@ -19,6 +19,8 @@ public static class Program
             GameObject scene = new GameObject("BootupScene");
             scene.AddComponent<Config>();
             scene.AddComponent<BootupScene>();
+            new GameObject("AdsManager").AddComponent<AdsManager>();
+            new GameObject("IAPManager").AddComponent<IAPManager>();
         });
 
         for (int frame = 0; frame < MAX_FRAMES; frame++)
