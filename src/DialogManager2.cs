@@ -47,12 +47,6 @@ public class DialogManager2 : MonoBehaviour
 
     public void OnClickNext()
     {
-        // 已播完, 等待關閉
-        if (currentStep >= listItem.Count)
-        {
-            return;
-        }
-
         SoundManager.instance.PlaySound(SOUNDFX_BTN_SOUND_CLICK);
         NextDialog();
     }

@@ -3,6 +3,4 @@
 /// </summary>
 public enum GameObjectPoolData
 {
-    SpCoin,
-    Violet,
 }

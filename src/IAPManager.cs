@@ -10,7 +10,6 @@ using UnityEngine.Purchasing;
 public enum ResultCode
 {
     Success,
-    NotInitialized,
     PurchasingUnavailable,
     ExistingPurchasePending,
     ProductUnavailable,
@@ -44,7 +43,6 @@ public class IAPManager : MonoBehaviour, IStoreListener
 
     #region Variable
     private IStoreController m_StoreController;
-    private IExtensionProvider m_StoreExtensionProvider;
 
     private string purchasingId;
     private Action<string, Product, ResultCode> onPurchaseCallback;
@@ -52,7 +50,7 @@ public class IAPManager : MonoBehaviour, IStoreListener
 
     public bool IsInitialized
     {
-        get { return m_StoreController != null && m_StoreExtensionProvider != null; }
+        get { return m_StoreController != null; }
     }
 
     #region MonoBehaviour
@@ -102,20 +100,9 @@ public class IAPManager : MonoBehaviour, IStoreListener
 
     public void InitiatePurchase(string id, Action<string, Product, ResultCode> cb)
     {
-        if (!IsInitialized)
-        {
-            cb(id, null, ResultCode.NotInitialized);
-            return;
-        }
-        Product product = m_StoreController.products.WithID(id);
-        if (product == null || !product.availableToPurchase)
-        {
-            cb(id, product, ResultCode.ProductUnavailable);
-            return;
-        }
         purchasingId = id;
         onPurchaseCallback = cb;
-        m_StoreController.InitiatePurchase(product);
+        m_StoreController.InitiatePurchase(m_StoreController.products.WithID(id));
     }
 
     public void AddItem(string itemId)
@@ -158,7 +145,6 @@ public class IAPManager : MonoBehaviour, IStoreListener
     public void OnInitialized(IStoreController controller, IExtensionProvider extensions)
     {
         m_StoreController = controller;
-        m_StoreExtensionProvider = extensions;
     }
 
     public void OnInitializeFailed(InitializationFailureReason error)

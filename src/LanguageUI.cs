@@ -34,16 +34,7 @@ public class LanguageUI : ZalvanoUIBase
 
         LocalizationManager.instance.SetLanguage(lang);
         base.OnClickCloseBtn();
-        SceneManager.instance.ChangeScene(SCENE_SWITCH, OnSwitchSceneLoaded);
-    }
-
-    // 切換場景讀取完成: 放入場景的SwitchScene
-    private static void OnSwitchSceneLoaded(string sceneName, float progress, bool isDone, params object[] paramObj)
-    {
-        if (isDone)
-        {
-            new GameObject(sceneName).AddComponent<SwitchScene>();
-        }
+        SceneManager.instance.ChangeScene(SCENE_SWITCH);
     }
     #endregion
 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 public class PartnerIconUI : MonoBehaviour {
 
@@ -12,18 +11,11 @@ public class PartnerIconUI : MonoBehaviour {
     /// UI
     /// </summary>
     public GameObject[] imageStars;
-    public Image imageIcon;
-
-    /// <summary>
-    /// private
-    /// </summary>
-    protected PartnerData partnerData;
 
     /// <summary>
     /// 夥伴頭像: 星數取玩家的夥伴資料, 沒有時取表格的星數
     /// </summary>
     public void Setup(PartnerData partnerData, ZalvanoPartnerData playerPartnerData, bool checkGameObject = true) {
-        this.partnerData = partnerData;
         int star = null != playerPartnerData ? playerPartnerData.rank : partnerData.star;
         for (int i = 0; i < imageStars.Length; i++) {
             imageStars[i].SetActive(i < star);
@@ -32,7 +24,6 @@ public class PartnerIconUI : MonoBehaviour {
             if (this.transform != null) {
                 icon.SetParent(this.transform, false);
                 icon.SetAsFirstSibling();
-                imageIcon = icon.GetComponent<Image>();
             }
         }, checkGameObject ? gameObject : null);
     }

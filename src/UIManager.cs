@@ -130,21 +130,17 @@ public class UIManager : MonoBehaviour
     /// <summary>
     /// 關閉指定的畫面
     /// </summary>
-    public void CloseUI(GameObject go, CloseComplete onComplete = null)
+    public void CloseUI(GameObject go)
     {
         ZalvanoUIBase ui = listUI.Find(x => x != null && x.gameObject == go);
         if (ui == null)
         {
             // 已在關閉中或不是由OpenUI開啟
             Destroy(go);
-            if (onComplete != null)
-            {
-                onComplete();
-            }
             return;
         }
 
-        Close(ui, ui.transferEffect, onComplete);
+        Close(ui, ui.transferEffect, null);
     }
 
     /// <summary>

@@ -75,9 +75,8 @@ public class ZalvanoPlayerData
     public Dictionary<int, int> DicItemCount = new Dictionary<int, int>();
     public List<ZalvanoEquipData> ListEquipData = new List<ZalvanoEquipData>();
 
-    // 轉蛋次數(舊版只有一個計數)
-    public int ChestCount = 0;
-    public Dictionary<int, int> DicChestCount = new Dictionary<int, int>();
+    // 轉蛋次數(群組)
+    public List<ChestCountData> ListChestCount = new List<ChestCountData>();
 
     // 購買
     public bool IsFirstPurchase = false;
@@ -283,9 +282,8 @@ public class ZalvanoPlayerData
 
     public int GetChestConutByGroup(int groupId)
     {
-        int count = 0;
-        DicChestCount.TryGetValue(groupId, out count);
-        return count;
+        ChestCountData data = ListChestCount.Find(x => x.group == groupId);
+        return null == data ? 0 : data.count;
     }
 
     /// <summary>
@@ -293,18 +291,28 @@ public class ZalvanoPlayerData
     /// </summary>
     public void UpdateChestConutByGroup(int groupId, int addCount, bool isReset)
     {
-        DicChestCount[groupId] = isReset ? 0 : GetChestConutByGroup(groupId) + addCount;
+        UpdateToNewChestCount(groupId);
+        ChestCountData data = ListChestCount.Find(x => x.group == groupId);
+        data.count = isReset ? 0 : data.count + addCount;
     }
 
     /// <summary>
-    /// 舊版的轉蛋次數移到群組1
+    /// 轉蛋表格的每個群組都有次數記錄
     /// </summary>
     public void UpdateToNewChestCount()
     {
-        if (ChestCount > 0)
+        List<ChestData> listChestData = TableManager.instance.GetLoadedTable<ChestTable>(ChestTable.TABLE_NAME).listTableData;
+        for (int i = 0; i < listChestData.Count; i++)
         {
-            UpdateChestConutByGroup(1, ChestCount, false);
-            ChestCount = 0;
+            UpdateToNewChestCount(listChestData[i].group);
+        }
+    }
+
+    private void UpdateToNewChestCount(int groupId)
+    {
+        if (!ListChestCount.Exists(x => x.group == groupId))
+        {
+            ListChestCount.Add(new ChestCountData(groupId, 0));
         }
     }
 

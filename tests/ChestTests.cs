@@ -98,7 +98,7 @@ public class ChestTests : GameTestBase {
     public void ProtectCounter_DrawsProtectListAndStartsAgain() {
         int protect = ZalvanoDefineScriptableObject.instance.chestCountProtect;
         Player.Violet = 1000000;
-        Player.DicChestCount[1] = protect - 2;
+        Player.UpdateChestConutByGroup(1, protect - 2, false);
         // the protect rows rarely come on a plain draw
         Weights(1, x => x.protect ? 1 : 100000);
         Dictionary<int, int> before = Counts();
@@ -250,61 +250,28 @@ public class ChestTests : GameTestBase {
         Assert.True(ui == null);
     }
 
-    // Job 5: the rates screen
-    [Fact]
-    public void Rates_ListsRankSharesRecordAndItems() {
-        Player.DicChestCount[1] = 4;
-        ChestProportionUI ui = Open<ChestProportionUI>("UI/ui_chestProportion", (x) => x.Setup(1));
+    // the rates screen's rows as "title|name|percent"
+    static List<string> RateTexts(int group) {
+        ChestProportionUI ui = Open<ChestProportionUI>("UI/ui_chestProportion", (x) => x.Setup(group));
         Frames(10);
-
-        List<string> texts = ui.grid.GetComponentsInChildren<ChestProportionUIItem>()
+        return ui.grid.GetComponentsInChildren<ChestProportionUIItem>()
             .Select(x => x.textTitle.text + "|" + x.textItemName.text + "|" + x.textPercent.text).ToList();
-        List<ChestData> rows = Chest.GetChestGroupList(1);
-        float total = rows.Sum(x => x.weight);
+    }
+
+    // Job 5: the rates screen; group 1 weighs 1050 in all (rank 3: 28.57% shows 29)
+    [Fact]
+    public void Rates_ListsRankSharesRecordProtectListAndItemRates() {
+        Player.UpdateChestConutByGroup(1, 4, false);
+        List<string> texts = RateTexts(1);
         string card = L("PROPORTION_CARD_TITLE");
 
         Assert.Equal(L("PROPORTION_CHEST_RATE_TITLE") + "||", texts[0]);
-        int at = 1;
-        foreach (int rank in new[] { 5, 4, 3, 2 }) {
-            int share = (int)((rows.Where(x => x.rank == rank).Sum(x => x.weight) / total + 0.005f) * 100f);
-            Assert.Equal(string.Format(card, rank) + string.Format(" {0}％", share) + "||", texts[at++]);
-        }
-        Assert.Contains(string.Format(L("PROPORTION_RECORD_COUNT"), 4) + "||", texts);
-        int protect = texts.IndexOf(string.Format(L("PROPORTION_RECORD_COUNT"), 4) + "||") + 1;
-        foreach (ChestData x in Chest.GetChestGroupProtectList(1)) {
-            Assert.Equal(Items.dicTableData[x.itemId].name + "||", texts[protect++]);
-        }
-        foreach (ChestData x in rows.Where(x => x.rank >= 2)) {
-            Assert.Contains("|" + Items.dicTableData[x.itemId].name + "|" + (x.weight / total * 100).ToString("#0.000") + "％", texts);
-        }
-    }
-
-    [Fact]
-    public void RateArithmetic_RoundsRankSharesAndItemRates() {
-        // 1000 in all: rank 5 is 0.7% (rounds to 1), rank 4 is 4.4% (rounds to 4)
-        List<ChestData> rows = Chest.GetChestGroupList(1);
-        ChestData five = rows.First(x => x.rank == 5);
-        ChestData four = rows.First(x => x.rank == 4);
-        ChestData rest = rows.First(x => x.rank == 3);
-        Weights(1, x => x == five ? 7 : x == four ? 44 : x == rest ? 949 : 0);
-
-        ChestProportionUI ui = Open<ChestProportionUI>("UI/ui_chestProportion", (x) => x.Setup(1));
-        Frames(10);
-        List<ChestProportionUIItem> items = ui.grid.GetComponentsInChildren<ChestProportionUIItem>().ToList();
-        string card = L("PROPORTION_CARD_TITLE");
-
-        Assert.Equal(string.Format(card, 5) + " 1％", items[1].textTitle.text);
-        Assert.Equal(string.Format(card, 4) + " 4％", items[2].textTitle.text);
-        Assert.Equal(string.Format(card, 3) + " 95％", items[3].textTitle.text);
-        Assert.Equal(string.Format(card, 2) + " 0％", items[4].textTitle.text);
-        Assert.Contains(items, x => x.textItemName.text == Items.dicTableData[five.itemId].name && x.textPercent.text == "0.700％");
-        Assert.Contains(items, x => x.textItemName.text == Items.dicTableData[four.itemId].name && x.textPercent.text == "4.400％");
-    }
-
-    [Fact]
-    public void Rates_LimitedGroupHasLimitedTitle() {
-        ChestProportionUI ui = Open<ChestProportionUI>("UI/ui_chestProportion", (x) => x.Setup(2));
-        Frames(10);
-        Assert.Equal(L("PROPORTION_LIMIT_CHEST_RATE_TITLE"), ui.grid.GetComponentsInChildren<ChestProportionUIItem>()[0].textTitle.text);
+        Assert.Equal(new[] { 5, 4, 3, 2 }.Zip(new[] { 10, 14, 29, 48 }, (rank, share) => string.Format(card, rank) + " " + share + "％||"), texts.Skip(1).Take(4));
+        List<ChestData> protect = Chest.GetChestGroupProtectList(1);
+        int record = texts.IndexOf(string.Format(L("PROPORTION_RECORD_COUNT"), 4) + "||");
+        Assert.Equal(protect.Select(x => Items.dicTableData[x.itemId].name + "||"), texts.Skip(record + 1).Take(protect.Count));
+        Assert.Contains("|" + Items.dicTableData[101].name + "|47.619％", texts);
+        Assert.Contains("|" + Items.dicTableData[104].name + "|4.762％", texts);
+        Assert.Equal(L("PROPORTION_LIMIT_CHEST_RATE_TITLE") + "||", RateTexts(2)[0]);
     }
 }

@@ -116,7 +116,7 @@ public class RankingTests : GameTestBase {
     }
     #endregion
 
-    // job 1: first rule, name, flag, day check, registration, then the tabs; closing is refused until then
+    // job 1: first rule, name, flag, day check, registration, then the tabs (the ranking is fetched only for its tab); closing is refused until then
     [Fact]
     public void Entry_AsksRuleNameAndFlag_RegistersUser_ThenAllowsClosing() {
         ZalvanoPlayerData.instance.RankingScores[2] = 70;
@@ -144,6 +144,10 @@ public class RankingTests : GameTestBase {
         Assert.Equal("2", ZalvanoPlayerData.instance.RankFlag);
 
         Until(() => top.progressUnitParent.childCount == 5);
+        int check = EngineHost.Log.FindIndex(x => x.Contains("\"isChange\":false"));
+        int register = EngineHost.Log.FindIndex(x => x.StartsWith("{\"userId\""));
+        Assert.True(check >= 0 && check < register);
+        Assert.Equal(0, LogCount("{\"rankGroup\""));
         ZalvanoLoginManager.RankingUserData me = GetRanking(0).list.Single();
         Assert.Equal("Tester", me.name);
         Assert.Equal("2", me.flagId);
@@ -156,20 +160,6 @@ public class RankingTests : GameTestBase {
         Assert.NotEqual(string.Empty, PlayerPrefs.GetString(KEY_TIME_OF_GET, string.Empty));
     }
 
-    // on the same day: day check, registration, done; the ranking is fetched only when its tab opens
-    [Fact]
-    public void SameDay_ChecksDayThenRegisters_FetchesRankingOnlyForItsTab() {
-        RankingTopUI top = OpenTop();
-        int check = EngineHost.Log.FindIndex(x => x.Contains("\"isChange\":false"));
-        int register = EngineHost.Log.FindIndex(x => x.StartsWith("{\"userId\""));
-        Assert.True(check >= 0 && check < register);
-        Assert.Equal(0, LogCount("{\"rankGroup\""));
-
-        top.OnClickTagBtn(1);
-        Until(() => top.topUnitParent.childCount == 1);
-        Assert.Equal(1, LogCount("{\"rankGroup\""));
-    }
-
     // job 2: one unit per user in the server's order, with its flag (flag 0 for a missing or unknown one) and trophy
     [Fact]
     public void RankingTab_ListsUsersByScoreWithFlagsTrophiesAndOwnRank() {
@@ -180,6 +170,7 @@ public class RankingTests : GameTestBase {
 
         RankingTopUI top = ShowRankingTab();
         Until(() => top.topUnitParent.childCount == 4);
+        Assert.Equal(1, LogCount("{\"rankGroup\""));
 
         RankingTopUnit[] units = Enumerable.Range(0, 4).Select(i => top.topUnitParent.GetChild(i).GetComponent<RankingTopUnit>()).ToArray();
         Assert.Equal(new[] { "Alice", "Carol", "Me", "Bob" }, units.Select(x => x.textName.text));

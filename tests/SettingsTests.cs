@@ -365,8 +365,10 @@ public class SettingsTests : GameTestBase {
         Assert.Equal(L("SETTINGSUI_ALREADY_LOGIN"), settings.textFbLogin.text);
         Assert.NotEqual("SETTINGSUI_ALREADY_LOGIN", settings.textFbLogin.text);
 
+        // the engine's part: the SwitchScene scene holds its SwitchScene object
+        Frames(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "SwitchScene");
+        new GameObject("SwitchScene").AddComponent<SwitchScene>();
         Frames(() => SceneManager.instance.CurrentSceneName == "Battle");
-        Assert.Contains(EngineHost.Log, l => l == "ChangeScene: SwitchScene");
     }
     #endregion
 

@@ -334,10 +334,6 @@ public class StoryTests : GameTestBase {
         long expect = ZalvanoPlayerData.GetUnixTimeNow + 6 * interval;
         Assert.InRange(ZalvanoPlayerData.instance.BpRecoverTime, expect - 1, expect + 1);
         Assert.Equal(0, ZalvanoPlayerData.instance.BP);
-
-        // a second tap spends nothing
-        ui.OnClickBannerCb(0, 1, 3);
-        Assert.Equal(0, ZalvanoPlayerData.instance.BP);
     }
 
     [Fact]

@@ -21,6 +21,14 @@ namespace DarkTonic.MasterAudio
             PlayedSounds.Add(new KeyValuePair<string, float>(sType, volumePercentage));
         }
 
+        internal static void Reset()
+        {
+            PlayedSounds.Clear();
+            PlaylistMasterVolume = 1f;
+            PlaylistVolume = 1f;
+            PlaylistFadeTime = 0f;
+        }
+
         public static void FadeAllPlaylistsToVolume(float targetVolume, float fadeTime)
         {
             PlaylistVolume = targetVolume;

@@ -94,6 +94,7 @@ namespace StandIns
             Google.GoogleSignIn.Reset();
             Firebase.Auth.FirebaseAuth.Reset();
             Firebase.Database.FirebaseDatabase.Reset();
+            DarkTonic.MasterAudio.MasterAudio.Reset();
         }
     }
 }

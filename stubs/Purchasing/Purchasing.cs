@@ -67,7 +67,6 @@ namespace UnityEngine.Purchasing
     {
         public readonly ProductDefinition definition;
         public readonly ProductMetadata metadata;
-        public readonly bool availableToPurchase = true;
 
         internal Product(ProductDefinition definition, ProductMetadata metadata)
         {

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's renderers and devices: Animator (records what it is asked and keeps the state it plays),
+// Stand-in for the Unity engine's renderers and devices: Animator (records what it is asked),
 // SpriteRenderer, Gizmos, GUILayout, Handheld movies. They draw nothing.
 using System.Collections.Generic;
 using System.Linq;

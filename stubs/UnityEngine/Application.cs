@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: Application (paths, language, URLs, quit, log event) and PlayerPrefs (kept in a JSON file).
+// Stand-in for the Unity engine: Application (paths, language, URLs, quit, log event), QualitySettings and PlayerPrefs
+// (kept in a JSON file).
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,6 +1,6 @@
-// Stand-in for the Unity engine's UI: assets (Sprite, Texture2D, Material, Font), Canvas/CanvasGroup, UnityEngine.Events,
-// UnityEngine.EventSystems (pointer handlers) and UnityEngine.UI (Graphic with a real VertexHelper mesh, Image, Text with a
-// fixed per-character metric, Button, Slider, Toggle, ScrollRect, mesh effects, layout).
+// Stand-in for the Unity engine's UI: assets (Sprite, Texture2D, Material, Font), CanvasGroup, UnityEngine.Events,
+// UnityEngine.EventSystems (pointer handlers) and UnityEngine.UI (Graphic with a real VertexHelper mesh and mesh effects,
+// Image, Text with a fixed per-character metric, Button, Slider, InputField, Outline, LayoutElement).
 using System;
 using System.Collections.Generic;
 using System.Linq;
