@@ -102,11 +102,11 @@ public class TipManager : MonoBehaviour
     }
 
     /// <summary>
-    /// 沒看過的主畫面導師 (已解鎖)
+    /// 沒看過的主畫面導師 (已解鎖; 沒有解鎖條件的預設導師沒有提示)
     /// </summary>
     public bool CheckSingleHomeTopSettingTip(int reqId)
     {
-        return !PlayerPrefs.HasKey(string.Format(KEY_TIP_HOME_TOP_SETTTING, reqId));
+        return reqId != -1 && !PlayerPrefs.HasKey(string.Format(KEY_TIP_HOME_TOP_SETTTING, reqId));
     }
 
     /// <summary>

@@ -88,31 +88,39 @@ public class CharacterTests : GameTestBase {
     [Fact]
     public void Skills_RuneButtonSelectsTheRuneAndPressedAgainGoesBack() {
         List<object[]> runes = Listen(EventManager.EventID.UpdateSkillRune);
-        SkillInfoUIv2 ui = OpenSkills(5);
-        SkillInfoItemUI item = ui.listSkillInfoItemUI[0];
         ZalvanoCharacterData chara = ZalvanoPlayerData.instance.GetCurrentCharacterData();
+        chara.Level = 14;
+        chara.CurrentSkillRuneList = new[] { 3, 7, 11, 0 };
+        SkillInfoUIv2 ui = Open<SkillInfoUIv2>("UI/ui_skill_info", (s) => s.Setup());
+        Frames(5);
+        SkillInfoItemUI item = ui.listSkillInfoItemUI[0];
+        SkillInfoItemUI second = ui.listSkillInfoItemUI[1];
 
-        item.listBtnRune[1].OnClickBtn();
-        Assert.Equal(3, chara.CurrentSkillRuneList[0]);
-        Assert.Same(Skill(3), runes.Last()[0]);
-        Assert.Equal(Skill(3).rune_des, item.textRuneDes.text);
-        Assert.Equal(Color.white, item.imageRune.color);
+        // the saved runes are highlighted: blue on the first skill, red on the second; the third has none and no rune text
         Assert.Same(item.spriteRuneImageSelected[(int)RuneType.blue], item.listBtnRune[1].button.image.sprite);
-        Assert.False(item.listBtnRune[1].imageTip.activeSelf);
-        Assert.Equal(1, PlayerPrefs.GetInt(string.Format(TipManager.instance.KEY_TIP_RUNE_NEW, 3)));
-        Assert.True(TutorialManager.instance.IsTutorialComplete(TutorialManager.TUTORIAL_STATE.SKILL_RUNE));
+        Assert.Same(item.spriteRuneImageNormal[(int)RuneType.red], item.listBtnRune[0].button.image.sprite);
+        Assert.Same(second.spriteRuneImageSelected[(int)RuneType.red], second.listBtnRune[0].button.image.sprite);
+        Assert.Equal(string.Empty, ui.listSkillInfoItemUI[2].textRuneDes.text);
 
-        // another rune replaces it
-        item.listBtnRune[0].OnClickBtn();
-        Assert.Equal(2, chara.CurrentSkillRuneList[0]);
-        Assert.Same(item.spriteRuneImageNormal[(int)RuneType.blue], item.listBtnRune[1].button.image.sprite);
-
-        // pressed again: the skill without a rune
-        item.listBtnRune[0].OnClickBtn();
+        // the chosen rune pressed again: the skill without a rune
+        item.listBtnRune[1].OnClickBtn();
         Assert.Equal(1, chara.CurrentSkillRuneList[0]);
         Assert.Same(Skill(1), runes.Last()[0]);
         Assert.Equal(Color.clear, item.imageRune.color);
-        Assert.Same(item.spriteRuneImageNormal[(int)RuneType.red], item.listBtnRune[0].button.image.sprite);
+        Assert.Equal(string.Empty, item.textRuneDes.text);
+        Assert.Same(item.spriteRuneImageNormal[(int)RuneType.blue], item.listBtnRune[1].button.image.sprite);
+
+        // another rune replaces the chosen one
+        second.listBtnRune[1].OnClickBtn();
+        Assert.Equal(8, chara.CurrentSkillRuneList[1]);
+        Assert.Same(Skill(8), runes.Last()[0]);
+        Assert.Equal(Skill(8).rune_des, second.textRuneDes.text);
+        Assert.Equal(Color.white, second.imageRune.color);
+        Assert.Same(second.spriteRuneImageSelected[(int)RuneType.blue], second.listBtnRune[1].button.image.sprite);
+        Assert.Same(second.spriteRuneImageNormal[(int)RuneType.red], second.listBtnRune[0].button.image.sprite);
+        Assert.False(second.listBtnRune[1].imageTip.activeSelf);
+        Assert.Equal(1, PlayerPrefs.GetInt(string.Format(TipManager.instance.KEY_TIP_RUNE_NEW, 8)));
+        Assert.True(TutorialManager.instance.IsTutorialComplete(TutorialManager.TUTORIAL_STATE.SKILL_RUNE));
     }
 
     #endregion
@@ -313,7 +321,8 @@ public class CharacterTests : GameTestBase {
     [Fact]
     public void Description_PressOpensNameAndTextAndReleaseClosesIt() {
         TradeUI trade = Open<TradeUI>("UI/ui_trade", (s) => s.Setup());
-        DescriptionItemIconUI icon = trade.content.GetComponentsInChildren<TradeItemUI>()[0].listItemIconUI[0];
+        TradeItemUI row = trade.content.GetComponentsInChildren<TradeItemUI>()[0];
+        DescriptionItemIconUI icon = row.listItemIconUI[0];
         icon.transform.position = new Vector3(0.5f, 1f, 0f);
 
         icon.OnPointerDown(null);
@@ -331,9 +340,17 @@ public class CharacterTests : GameTestBase {
         Seconds(0.5f);
         Assert.True(ui == null);
 
-        // a weapon shows the common weapon text
-        DescriptionUI weaponUi = Open<DescriptionUI>(DescriptionUI.PATH_ASSET, (s) => s.Setup(Weapon(WEAPON_TRADE), new Vector3(-1f, 0f, 0f)));
+        // the trade's target weapon shows its name and the common weapon text
+        DescriptionWeaponIconUI weapon = (DescriptionWeaponIconUI)row.targetWeaponIconUI;
+        weapon.transform.position = new Vector3(-1.2f, 0f, 0f);
+        weapon.OnPointerDown(null);
+        Frames(1);
+        DescriptionUI weaponUi = Screens<DescriptionUI>().Single();
+        Assert.Equal(Weapon(WEAPON_TRADE).name, weaponUi.textName.text);
         Assert.Equal(LocalizationManager.instance.GetString("COMMON_MSG_WEAPON"), weaponUi.textDes.text);
         Assert.Equal(-0.21f, weaponUi.transform.position.x, 3);
+        weapon.OnPointerUp(null);
+        Seconds(0.5f);
+        Assert.True(weaponUi == null);
     }
 }

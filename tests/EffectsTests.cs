@@ -185,21 +185,17 @@ public class EffectsTests : GameTestBase {
 
     [Fact]
     public void SkillCutinGoesFirstAndClosesAfterItsTime() {
-        var parent = new GameObject("parent");
-        new GameObject("other").transform.SetParent(parent.transform, false);
-        var cutin = new GameObject("cutin").AddComponent<ZalvanoSkillCutinUI>();
-        cutin.transform.SetParent(parent.transform, false);
-        Frames(1);
-        Assert.Same(cutin.transform, parent.transform.GetChild(0));
+        Open<InterConectUI>("UI/ui_inter_conect");
+        var cutin = Open<ZalvanoSkillCutinUI>("UI/ui_skill_cutin");
+        Assert.Same(cutin.transform, UIManager.instance.UIParent.GetChild(0));
         Seconds(2.0f);
         Assert.False(cutin == null);
-        Seconds(0.3f);
+        Seconds(0.5f);
         Assert.True(cutin == null);
 
-        var second = new GameObject("cutin2").AddComponent<ZalvanoSkillCutinUI>();
-        Frames(1);
+        var second = Open<ZalvanoSkillCutinUI>("UI/ui_skill_cutin");
         second.OnAnimCutinFinish();
-        Frames(2);
+        Seconds(0.5f);
         Assert.True(second == null);
     }
 

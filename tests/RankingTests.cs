@@ -229,14 +229,14 @@ public class RankingTests : GameTestBase {
         Close(top);
     }
 
-    // a failed registration is sent again 5 s later
+    // a registration sent with the network off fails and is sent again 5 s later
     [Fact]
-    public void Registration_Failed_RetriesAfterFiveSeconds() {
+    public void Registration_NetworkOff_RetriesAfterFiveSeconds() {
         bool stopped = false;
         Application.LogCallback cut = (condition, stack, type) => {
             if (!stopped && condition.StartsWith("{\"userId\"")) {
                 stopped = true;
-                Down();
+                Environment.SetEnvironmentVariable("GAME_NETWORK", "off");
             }
         };
         Application.logMessageReceived += cut;
@@ -247,13 +247,14 @@ public class RankingTests : GameTestBase {
             RankingTopUI top = Open<RankingTopUI>("UI/ui_rankingTop", (ui) => ui.Setup(RankingTopUI.RankingCheckState.CreateID));
             Until(() => LogCount("UpdateUserInfo fail") == 1);
             float failedAt = Time.time;
-            Up();
+            Environment.SetEnvironmentVariable("GAME_NETWORK", null);
             Assert.Empty(GetRanking(0).list);
             Until(() => top.progressUnitParent.childCount == 5);
             Assert.True(Time.time - failedAt >= 5f);
             Assert.Equal("Me", GetRanking(0).list.Single().name);
         } finally {
             Application.logMessageReceived -= cut;
+            Environment.SetEnvironmentVariable("GAME_NETWORK", null);
         }
     }
 

@@ -151,6 +151,7 @@ public class ShopTests : GameTestBase {
                 Assert.Equal(L(data.skipAds ? "UI_SHOP_FIRST_PURCHASE_VIOLET_ADSKIP" : "UI_SHOP_FIRST_PURCHASE_VIOLET"), item.textDes.text);
                 Assert.True(item.imageFrame.activeSelf);
             }
+            Assert.DoesNotContain("\\", item.textDes.text);
             Assert.Equal(data.tag == ShopVioletDataTag.Pop, item.tagHot.activeSelf);
             Assert.Equal(data.tag == ShopVioletDataTag.Best, item.tagSale.activeSelf);
         }

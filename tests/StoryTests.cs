@@ -340,6 +340,7 @@ public class StoryTests : GameTestBase {
     public void HomeSettings_LocksMentorsAndATapMovesTheSelection() {
         List<object[]> changed = Listen(EventManager.EventID.HomeTopChangeSetting);
         List<object[]> reverted = Listen(EventManager.EventID.HomeTopRevertSetting);
+        List<object[]> tips = Listen(EventManager.EventID.TipAds);
         IndexSetTable table = TableManager.instance.GetLoadedTable<IndexSetTable>("indexSet");
         List<IndexSetData> mentors = table.GetDataList(IndexSetTable.IndexSetType.chara);
         ZalvanoPlayerData.instance.ListPartnerData.Add(new ZalvanoPartnerData(101, 1));
@@ -348,10 +349,11 @@ public class StoryTests : GameTestBase {
         IndexSetUI ui = Open<IndexSetUI>("UI/ui_index_set", (s) => s.Setup(IndexSetTable.IndexSetType.chara, 11, mentors[0].id, () => closed++));
         Frames(2);
 
-        // [0] no requirement (selected), [1] needs map 1, [2] partner 101 (owned)
+        // [0] no requirement (selected, no tip on a new save), [1] needs map 1, [2] partner 101 (owned)
         IndexSetUiUnit[] units = ui.contentChara.GetComponentsInChildren<IndexSetUiUnit>();
         Assert.Equal(mentors.Count, units.Length);
         Assert.True(units[0].imgBg.enabled);
+        Assert.False(units[0].imgTip.activeSelf);
         Assert.False(units[1].imgTip.activeSelf);
         Assert.Equal(new Color(1f, 1f, 1f, 0.6f), units[1].iconPos.GetComponentInChildren<UnityEngine.UI.Image>().color);
         Assert.True(units[2].imgTip.activeSelf);
@@ -363,6 +365,8 @@ public class StoryTests : GameTestBase {
         Assert.False(units[2].imgTip.activeSelf);
         Assert.Equal(1, PlayerPrefs.GetInt(string.Format(TipManager.instance.KEY_TIP_HOME_TOP_SETTTING, mentors[2].reqId)));
         Assert.Equal(new object[] { mentors[2].id, false }, changed.Last());
+        // every unlocked mentor seen: the home settings red dot goes off
+        Assert.Equal(new object[] { TipManager.TipLocation.BTN_HOME_TOP_SETTING, TipManager.TipType.red, false }, tips.Last());
 
         units[1].OnClickUnit();
         Assert.Equal(new object[] { mentors[1].id, true }, changed.Last());

@@ -1,5 +1,7 @@
 // Does the engine's part for the boot scene: loads it with its objects (BootupScene, Config, AdsManager, IAPManager),
 // runs frames until the first scene change has finished, prints the log and exits.
+// Before the boot it starts the ranking functions stand-in (GAME_RANKING_PORT) and, unless GAME_HOST_MAP is set,
+// points the functions host that the game names at it.
 // Settings are the stand-ins' environment variables (see the README).
 using System;
 using UnityEngine;
@@ -9,10 +11,17 @@ public static class Program
     private const string BOOT_SCENE = "Bootup";
     private const float FRAME = 1f / 45f;
     private const int MAX_FRAMES = 45 * 60;
+    private const string FUNCTIONS_HOST = "functions.example";
 
     public static int Main()
     {
         int exitCode = 1;
+        using RankingServer rankingServer = RankingServer.Start();
+        Console.WriteLine("Ranking stand-in listens on " + rankingServer.Address);
+        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_HOST_MAP")))
+        {
+            Environment.SetEnvironmentVariable("GAME_HOST_MAP", FUNCTIONS_HOST + "=" + rankingServer.Address);
+        }
         EngineHost.Call(() =>
         {
             UnityEngine.SceneManagement.SceneManager.LoadScene(BOOT_SCENE);

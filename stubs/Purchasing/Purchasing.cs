@@ -2,9 +2,12 @@
 // the next frame, with the products the game declares; every purchase then fails as unpaid
 // (PaymentDeclined). Only test code may set StandInStore.Paid = true, which makes purchases go
 // through (ProcessPurchase); non-consumables bought so are delivered again at the next
-// initialization, as a store restores them.
+// initialization, as a store restores them. The store's price list is Purchasing/prices.json beside
+// the stand-in (product id -> price text), read when the store initializes; tests may set their own.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
 using StandIns;
 
 namespace UnityEngine.Purchasing
@@ -163,8 +166,11 @@ namespace UnityEngine.Purchasing
         /// <summary>Off: every purchase fails as unpaid. Only test code sets it on.</summary>
         public static bool Paid;
 
-        /// <summary>Localized price strings by product id, as the store would list them; a product with none shows an empty price.</summary>
+        /// <summary>Localized price strings by product id that tests set; they go before the price list's.</summary>
         public static readonly Dictionary<string, string> Prices = new Dictionary<string, string>();
+
+        /// <summary>The store's price list (Purchasing/prices.json beside the stand-in); a product with no price shows an empty one.</summary>
+        private static readonly string PriceListPath = Path.Combine(AppContext.BaseDirectory, "Purchasing", "prices.json");
 
         /// <summary>Non-consumables bought (paid) on this device.</summary>
         private static readonly HashSet<string> owned = new HashSet<string>();
@@ -176,10 +182,14 @@ namespace UnityEngine.Purchasing
         internal StandInStore(IStoreListener listener, List<ProductDefinition> definitions)
         {
             this.listener = listener;
+            Dictionary<string, string> listed = JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(PriceListPath));
             collection = new ProductCollection(definitions.ConvertAll(d =>
             {
                 string price;
-                Prices.TryGetValue(d.id, out price);
+                if (!Prices.TryGetValue(d.id, out price))
+                {
+                    listed.TryGetValue(d.id, out price);
+                }
                 return new Product(d, new ProductMetadata(price ?? string.Empty));
             }).ToArray());
         }

@@ -103,7 +103,7 @@ namespace UnityEngine
         public static readonly List<string> playedMovies = new List<string>();
         public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode, FullScreenMovieScalingMode scalingMode)
         {
-            Debug.Log("Handheld.PlayFullScreenMovie: " + path + " (" + controlMode + ", " + scalingMode + ")");
+            Debug.Log("Handheld.PlayFullScreenMovie: " + path + " (" + bgColor + ", " + controlMode + ", " + scalingMode + ")");
             playedMovies.Add(path);
             return true;
         }

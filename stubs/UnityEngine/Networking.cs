@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: UnityEngine.Networking.UnityWebRequest doing real HTTP with HttpClient. The setting
 // GAME_HOST_MAP ("host=host2:port,...") sends a host named in the code to another one (plain http), e.g. on loopback.
+// With no network (Application.internetReachability, GAME_NETWORK=off) a request completes in a later frame as a connection error.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -66,6 +67,11 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             var op = new UnityWebRequestAsyncOperation();
+            if (Application.internetReachability == NetworkReachability.NotReachable)
+            {
+                op.Complete(() => { error = "Cannot connect to destination host"; result = Result.ConnectionError; isDone = true; });
+                return op;
+            }
             var request = new HttpRequestMessage(new HttpMethod(method), MapHost(url));
             foreach (var h in m_headers.Where(h => !h.Key.StartsWith("Content-", StringComparison.OrdinalIgnoreCase))) request.Headers.TryAddWithoutValidation(h.Key, h.Value);
             if (uploadHandler?.m_data != null)
