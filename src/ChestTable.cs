@@ -17,7 +17,6 @@ public class ChestTable : TableBase
     private const string FIELD_SHOW_PREVIEW = "showPreview";
     private const string FIELD_LIMIT = "limit";
 
-    public Dictionary<int, ChestData> dicTableData = new Dictionary<int, ChestData>();
     public List<ChestData> listTableData = new List<ChestData>();
 
     public override void Setup(Dictionary<string, Dictionary<string, string>> dicTableObj)
@@ -36,11 +35,10 @@ public class ChestTable : TableBase
             data.protect = bool.Parse(p_dicRowObj[FIELD_PROTECT]);
             data.showPreview = bool.Parse(p_dicRowObj[FIELD_SHOW_PREVIEW]);
             data.limit = bool.Parse(p_dicRowObj[FIELD_LIMIT]);
-            dicTableData[data.id] = data;
             listTableData.Add(data);
         }
 
-        Debug.LogFormat("Setup: ChestTable dicTableData.Count={0}", dicTableData.Count);
+        Debug.LogFormat("Setup: ChestTable listTableData.Count={0}", listTableData.Count);
     }
 
     public List<ChestData> GetChestGroupList(int p_group)

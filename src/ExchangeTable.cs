@@ -20,7 +20,6 @@ public class ExchangeTable : TableBase
     private const string FIELD_ITEMID_3 = "itemid3";
     private const string FIELD_COUNT_3 = "count3";
 
-    public Dictionary<int, ExchangeData> dicTableData = new Dictionary<int, ExchangeData>();
     public List<ExchangeData> listTableData = new List<ExchangeData>();
 
     public override void Setup(Dictionary<string, Dictionary<string, string>> dicTableObj)
@@ -42,10 +41,9 @@ public class ExchangeTable : TableBase
             data.type3 = (ExchangeType)Enum.Parse(typeof(ExchangeType), p_dicRowObj[FIELD_TYPE_3]);
             data.itemid3 = int.Parse(p_dicRowObj[FIELD_ITEMID_3]);
             data.count3 = int.Parse(p_dicRowObj[FIELD_COUNT_3]);
-            dicTableData[data.id] = data;
             listTableData.Add(data);
         }
 
-        Debug.LogFormat("Setup: ExchangeTable dicTableData.Count={0}", dicTableData.Count);
+        Debug.LogFormat("Setup: ExchangeTable listTableData.Count={0}", listTableData.Count);
     }
 }

@@ -30,7 +30,6 @@ public class IndexSetTable : TableBase
     private const string FIELD_REQ_TYPE = "reqType";
     private const string FIELD_REQ_ID = "reqId";
 
-    public Dictionary<int, IndexSetData> dicTableData = new Dictionary<int, IndexSetData>();
     public List<IndexSetData> listTableData = new List<IndexSetData>();
 
     public override void Setup(Dictionary<string, Dictionary<string, string>> dicTableObj)
@@ -45,11 +44,10 @@ public class IndexSetTable : TableBase
             data.icon = p_dicRowObj[FIELD_ICON];
             data.reqType = (ReqType)Enum.Parse(typeof(ReqType), p_dicRowObj[FIELD_REQ_TYPE]);
             data.reqId = int.Parse(p_dicRowObj[FIELD_REQ_ID]);
-            dicTableData[data.id] = data;
             listTableData.Add(data);
         }
 
-        Debug.LogFormat("Setup: IndexSetTable dicTableData.Count={0}", dicTableData.Count);
+        Debug.LogFormat("Setup: IndexSetTable listTableData.Count={0}", listTableData.Count);
     }
 
     /// <summary>

@@ -8,7 +8,6 @@ public class OfflineRewardTable : TableBase
     private const string FIELD_OFFLINE_SP_LV = "offlineSpLv";
     private const string FIELD_PARTNER_TOTAL_ATK = "partnerTotalAtk";
 
-    public Dictionary<int, OfflineRewardData> dicTableData = new Dictionary<int, OfflineRewardData>();
     public List<OfflineRewardData> listTableData = new List<OfflineRewardData>();
 
     public override void Setup(Dictionary<string, Dictionary<string, string>> dicTableObj)
@@ -19,12 +18,11 @@ public class OfflineRewardTable : TableBase
             OfflineRewardData data = new OfflineRewardData();
             data.offlineSpLv = int.Parse(p_dicRowObj[FIELD_OFFLINE_SP_LV]);
             data.partnerTotalAtk = int.Parse(p_dicRowObj[FIELD_PARTNER_TOTAL_ATK]);
-            dicTableData[data.offlineSpLv] = data;
             listTableData.Add(data);
         }
         listTableData.Sort((x, y) => x.partnerTotalAtk.CompareTo(y.partnerTotalAtk));
 
-        Debug.LogFormat("Setup: OfflineRewardTable dicTableData.Count={0}", dicTableData.Count);
+        Debug.LogFormat("Setup: OfflineRewardTable listTableData.Count={0}", listTableData.Count);
     }
 
     /// <summary>

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using MovementEffects;
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// 場景切換與讀取畫面
@@ -31,8 +30,7 @@ public class SceneManager : MonoBehaviour
     #region Variable
     public string CurrentSceneName { get; private set; }
 
-    private GameObject loadingUI;
-    private Slider sliderLoading;
+    private LoadingUI loadingUI;
     #endregion
     #region MonoBehaviour
     private void Awake()
@@ -57,15 +55,12 @@ public class SceneManager : MonoBehaviour
     {
         if (loadingUI == null)
         {
-            GameObject prefab = Resources.Load<GameObject>(PATH_LOADING_UI);
-            loadingUI = Instantiate(prefab);
-            loadingUI.name = prefab.name;
+            ResourceManager.instance.LoadGameObject<LoadingUI>(PATH_LOADING_UI, (ui) => loadingUI = ui);
             loadingUI.transform.SetParent(UIManager.instance.UIParent, false);
-            sliderLoading = loadingUI.GetComponent<LoadingUI>().sliderProgress;
         }
         loadingUI.transform.SetAsLastSibling();
-        sliderLoading.value = 0f;
-        sliderLoading.gameObject.SetActive(isFirst);
+        loadingUI.sliderProgress.value = 0f;
+        loadingUI.sliderProgress.gameObject.SetActive(isFirst);
 
         // 畫面顯示後才開始讀取
         yield return Timing.WaitForOneFrame;
@@ -76,9 +71,9 @@ public class SceneManager : MonoBehaviour
     /// </summary>
     public void UpdateFirstUiLoadingValue(float value)
     {
-        if (sliderLoading != null)
+        if (loadingUI != null)
         {
-            sliderLoading.value = value;
+            loadingUI.sliderProgress.value = value;
         }
     }
 
@@ -109,9 +104,8 @@ public class SceneManager : MonoBehaviour
         // 場景讀取完成, 關閉讀取畫面
         if (loadingUI != null)
         {
-            Destroy(loadingUI);
+            Destroy(loadingUI.gameObject);
             loadingUI = null;
-            sliderLoading = null;
         }
         Debug.Log("ChangeScene complete: " + sceneName);
     }

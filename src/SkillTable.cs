@@ -101,7 +101,7 @@ public class SkillTable : TableBase{
             data.rune_value = float.Parse(objData[FIELD_RUNE_VALUE]);
             data.rune_name = LocalizationManager.instance.GetString(objData[FIELD_RUNE_NAME]);
             data.rune_effect_type = (RuneEffectType)Enum.Parse(typeof(RuneEffectType), objData[FIELD_RUNE_EFFECT_TYPE]);
-            data.rune_des = objData[FIELD_RUNE_DES] == FIELD_NO_VALUE ? string.Empty : LocalizationManager.instance.GetString(objData[FIELD_RUNE_DES]);
+            data.rune_des = LocalizationManager.instance.GetString(objData[FIELD_RUNE_DES]);
             data.unlocklv = int.Parse(objData[FIELD_UNLOCKLV]);
             data.slot = int.Parse(objData[FIELD_SLOT]);
             data.bufficon = objData[FIELD_BUFFICON];

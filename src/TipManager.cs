@@ -22,9 +22,6 @@ public class TipManager : MonoBehaviour
         red,
     }
 
-    // 廣告獎勵間隔
-    private static readonly TimeSpan ADS_REWARD_INTERVAL = new TimeSpan(6, 0, 0);
-
     private static TipManager m_instance = null;
 
     #region Static Variable
@@ -66,7 +63,7 @@ public class TipManager : MonoBehaviour
     /// </summary>
     public bool CheckAdsRewardTime()
     {
-        bool isTip = new TimeSpan(DateTime.UtcNow.Ticks - ZalvanoPlayerData.instance.LastAdsRewardTime) >= ADS_REWARD_INTERVAL;
+        bool isTip = new TimeSpan(DateTime.UtcNow.Ticks - ZalvanoPlayerData.instance.LastAdsRewardTime).TotalHours >= AdsManager.ADS_COOLDOWN_HOUR;
         SendTip(TipLocation.BTN_SETTING, isTip);
         return isTip;
     }

@@ -132,7 +132,7 @@ public class UIManager : MonoBehaviour
     /// </summary>
     public void CloseUI(GameObject go)
     {
-        ZalvanoUIBase ui = listUI.Find(x => x != null && x.gameObject == go);
+        ZalvanoUIBase ui = listUI.Find(x => x.gameObject == go);
         if (ui == null)
         {
             // 已在關閉中或不是由OpenUI開啟
@@ -167,7 +167,6 @@ public class UIManager : MonoBehaviour
 
     private ZalvanoUIBase GetCurrentUI()
     {
-        listUI.RemoveAll(x => x == null);
         return listUI.Count > 0 ? listUI[listUI.Count - 1] : null;
     }
 

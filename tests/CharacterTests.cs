@@ -14,16 +14,6 @@ public class CharacterTests : GameTestBase {
     private const int ITEM_3 = 3;
     private const int ITEM_RANDOM = 100;     // random item of drop group 1
 
-    private static List<object[]> Listen(EventManager.EventID id) {
-        var sent = new List<object[]>();
-        EventManager.instance.RegisterEvent(id, (args) => sent.Add(args));
-        return sent;
-    }
-
-    private static T[] Screens<T>() where T : ZalvanoUIBase {
-        return UIManager.instance.UIParent.GetComponentsInChildren<T>(true);
-    }
-
     private static ItemData Item(int id) {
         return TableManager.instance.GetLoadedTable<ItemTable>("item").dicTableData[id];
     }

@@ -9,11 +9,9 @@ using Xunit;
 public class ChestTests : GameTestBase {
     const int KEY_ITEM = 200;
 
-    static ZalvanoPlayerData Player => ZalvanoPlayerData.instance;
     static ChestTable Chest => TableManager.instance.GetLoadedTable<ChestTable>("chest");
     static ItemTable Items => TableManager.instance.GetLoadedTable<ItemTable>("item");
     static int Cost => ZalvanoDefineScriptableObject.instance.gachaCost;
-    static string L(string id) => LocalizationManager.instance.GetString(id);
 
     int closed;
 

@@ -8,12 +8,6 @@ using Xunit;
 
 // Issue 10: battle effects and helper components.
 public class EffectsTests : GameTestBase {
-    static List<object[]> Listen(EventManager.EventID id) {
-        var got = new List<object[]>();
-        EventManager.instance.RegisterEvent(id, args => got.Add(args));
-        return got;
-    }
-
     static void Call(object target, string method, params object[] args) {
         target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(target, args);
     }

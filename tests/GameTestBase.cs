@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 // Each test class starts from a fresh engine, an empty save and loaded localization.
@@ -36,6 +37,22 @@ public abstract class GameTestBase : IDisposable {
             EngineHost.RunFrame(FRAME);
         }
         Xunit.Assert.True(until(), "condition not reached in 600 frames");
+    }
+
+    protected static ZalvanoPlayerData Player => ZalvanoPlayerData.instance;
+
+    protected static string L(string id, bool formatted = false) => LocalizationManager.instance.GetString(id, formatted);
+
+    // the arguments of every time the event is sent from now on
+    protected static List<object[]> Listen(EventManager.EventID id) {
+        var sent = new List<object[]>();
+        EventManager.instance.RegisterEvent(id, (args) => sent.Add(args));
+        return sent;
+    }
+
+    // the open screens of the type under the UI parent
+    protected static T[] Screens<T>() where T : ZalvanoUIBase {
+        return UIManager.instance.UIParent.GetComponentsInChildren<T>(true);
     }
 
     // opens a screen as its caller does and runs a frame so that it is set up

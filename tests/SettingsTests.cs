@@ -24,10 +24,6 @@ public class SettingsTests : GameTestBase {
     }
 
     #region helpers
-    static ZalvanoPlayerData Player => ZalvanoPlayerData.instance;
-
-    static string L(string id, bool formatted = false) => LocalizationManager.instance.GetString(id, formatted);
-
     // the newest screen of the type under the UI parent
     static T Last<T>() where T : Component {
         T found = null;
@@ -53,12 +49,6 @@ public class SettingsTests : GameTestBase {
             }
         }
         return null;
-    }
-
-    static List<object[]> Listen(EventManager.EventID id) {
-        var sent = new List<object[]>();
-        EventManager.instance.RegisterEvent(id, (args) => sent.Add(args));
-        return sent;
     }
 
     // answers the newest message dialog (its handlers may start database tasks)

@@ -13,18 +13,8 @@ public class ShopTests : GameTestBase {
     static readonly string DOGE = ShopTable.PREFIX_SHOPID + ".doge";
     static readonly string MODEA = ShopTable.PREFIX_SHOPID + ".modeabundle";
 
-    static ZalvanoPlayerData Player => ZalvanoPlayerData.instance;
     static ShopTable Shop => TableManager.instance.GetLoadedTable<ShopTable>("shop");
     static Dictionary<string, ShopVioletData> Violets => TableManager.instance.GetLoadedTable<ShopVioletTable>("shop_violet").dicTableData;
-    static string L(string id) => LocalizationManager.instance.GetString(id);
-
-    public ShopTests() {
-        // the store's price list: a distinct price per product
-        int n = 0;
-        foreach (string id in Shop.dicTableData.Keys.Concat(Violets.Keys)) {
-            StandInStore.Prices[id] = "NT$" + (30 * ++n);
-        }
-    }
 
     static T Opened<T>() where T : Component {
         return UIManager.instance.UIParent.GetComponentsInChildren<T>(true).LastOrDefault();
@@ -48,8 +38,13 @@ public class ShopTests : GameTestBase {
         return shop.shopVioletItemUIContent.GetComponentsInChildren<ShopVioletItemUI>().ToList();
     }
 
+    // the store's price of the product (the stand-in's price list gives each violet product its own)
+    static string Price(string id) {
+        return IAPManager.instance.GetProductList().Find(p => p.definition.id == id).metadata.localizedPriceString;
+    }
+
     static ShopVioletData DataOf(ShopVioletItemUI item) {
-        return Violets.Values.First(x => StandInStore.Prices[x.id] == item.textPrice.text);
+        return Violets.Values.First(x => Price(x.id) == item.textPrice.text);
     }
 
     static ShopPackWindowUI OpenPack(ShopUI shop, string id) {
@@ -61,12 +56,6 @@ public class ShopTests : GameTestBase {
 
     static JObject Saved() {
         return JObject.Parse(PlayerPrefs.GetString("zalvano_player_data"));
-    }
-
-    static List<object[]> Listen(EventManager.EventID id) {
-        List<object[]> sent = new List<object[]>();
-        EventManager.instance.RegisterEvent(id, (args) => sent.Add(args));
-        return sent;
     }
 
     // Job 1: each row by order sets up the item at its index
@@ -257,7 +246,7 @@ public class ShopTests : GameTestBase {
         ShopPackWindowUI pack = OpenPack(shop, MODEA);
 
         Assert.True(pack.layouts[0].activeSelf);
-        Assert.Equal(StandInStore.Prices[MODEA], pack.textPrice.text);
+        Assert.Equal(Price(MODEA), pack.textPrice.text);
         Assert.Equal(row.sp.ToString(), pack.textSP.text);
         Assert.Equal(row.violet.ToString(), pack.textViolet.text);
         Assert.Equal(partner.name, pack.textName.text);

@@ -7,16 +7,6 @@ using Xunit;
 // Issue 8: story review, dialog, story menu, map select, Field of God, home settings, staff roll.
 public class StoryTests : GameTestBase {
 
-    private static List<object[]> Listen(EventManager.EventID id) {
-        var sent = new List<object[]>();
-        EventManager.instance.RegisterEvent(id, (args) => sent.Add(args));
-        return sent;
-    }
-
-    private static T[] Screens<T>() where T : ZalvanoUIBase {
-        return UIManager.instance.UIParent.GetComponentsInChildren<T>(true);
-    }
-
     private static DialogManager2 PlayingDialog() {
         return UIManager.instance.UIParent.GetComponentsInChildren<DialogManager2>().SingleOrDefault();
     }

@@ -123,14 +123,14 @@ namespace Firebase.Auth
             }
         }
 
-        /// <summary>The account an ID token of the Google sign-in stand-in names (base64 of "email|client id").</summary>
+        /// <summary>The account an ID token of the Google sign-in stand-in names (base64 of the email).</summary>
         private static string DecodeGoogleToken(string idToken)
         {
             byte[] raw = new byte[idToken == null ? 0 : idToken.Length];
             int length;
             if (idToken != null && Convert.TryFromBase64String(idToken, raw, out length))
             {
-                string email = Encoding.UTF8.GetString(raw, 0, length).Split('|')[0];
+                string email = Encoding.UTF8.GetString(raw, 0, length);
                 if (email.Contains("@"))
                 {
                     return email;

@@ -1,5 +1,5 @@
 // Stand-in for the Firebase Realtime Database (Firebase.Database): a small working replacement
-// that keeps each database's JSON tree in memory (lost when the process ends). Reads and writes
+// that keeps the database's JSON tree in memory (lost when the process ends). Reads and writes
 // complete during the next frame; with no network (Application.internetReachability is
 // NotReachable) they fail.
 using System;
@@ -15,25 +15,10 @@ namespace Firebase.Database
 {
     public class FirebaseDatabase
     {
-        private static readonly Dictionary<string, FirebaseDatabase> databases = new Dictionary<string, FirebaseDatabase>();
+        internal readonly JObject root = new JObject();
 
-        internal JObject root = new JObject();
-
-        /// <summary>The database at the default app's database URL.</summary>
-        public static FirebaseDatabase DefaultInstance
-        {
-            get
-            {
-                string url = FirebaseApp.DefaultInstance.Options.DatabaseUrl ?? string.Empty;
-                FirebaseDatabase db;
-                if (!databases.TryGetValue(url, out db))
-                {
-                    db = new FirebaseDatabase();
-                    databases[url] = db;
-                }
-                return db;
-            }
-        }
+        /// <summary>The database of the default app.</summary>
+        public static FirebaseDatabase DefaultInstance { get; private set; } = new FirebaseDatabase();
 
         public DatabaseReference RootReference
         {
@@ -42,7 +27,7 @@ namespace Firebase.Database
 
         internal static void Reset()
         {
-            databases.Clear();
+            DefaultInstance = new FirebaseDatabase();
         }
     }
 
@@ -71,7 +56,7 @@ namespace Firebase.Database
 
         public Task SetValueAsync(object value)
         {
-            return Send(() => Write(value == null ? null : JToken.FromObject(value)));
+            return Send(() => Write(JToken.FromObject(value)));
         }
 
         public Task<DataSnapshot> GetValueAsync()
@@ -119,37 +104,19 @@ namespace Firebase.Database
             return node;
         }
 
-        /// <summary>Replaces the value at this path; null removes it.</summary>
+        /// <summary>Replaces the value at this path, making the objects above it.</summary>
         private bool Write(JToken value)
         {
-            if (path.Length == 0)
-            {
-                database.root = value as JObject ?? new JObject();
-                return true;
-            }
             JObject parent = database.root;
             for (int i = 0; i < path.Length - 1; i++)
             {
-                JObject next = parent[path[i]] as JObject;
-                if (next == null)
+                if (!(parent[path[i]] is JObject))
                 {
-                    if (value == null)
-                    {
-                        return true;
-                    }
-                    next = new JObject();
-                    parent[path[i]] = next;
+                    parent[path[i]] = new JObject();
                 }
-                parent = next;
+                parent = (JObject)parent[path[i]];
             }
-            if (value == null || value.Type == JTokenType.Null)
-            {
-                parent.Remove(path[path.Length - 1]);
-            }
-            else
-            {
-                parent[path[path.Length - 1]] = value;
-            }
+            parent[path[path.Length - 1]] = value;
             return true;
         }
     }

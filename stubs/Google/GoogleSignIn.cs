@@ -92,12 +92,11 @@ namespace Google
                 throw new SignInException(GoogleSignInStatusCode.Error, "Sign-in failed.");
             }
             string email = Environment.UserName + "@localhost";
-            string clientId = Configuration == null ? null : Configuration.WebClientId;
             bool wantsToken = Configuration != null && Configuration.RequestIdToken;
             Debug.Log("GoogleSignIn: signed in " + email);
             return new GoogleSignInUser
             {
-                IdToken = wantsToken ? Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(email + "|" + clientId)) : null
+                IdToken = wantsToken ? Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(email)) : null
             };
         }
 

@@ -3,7 +3,7 @@
 // (PaymentDeclined). Only test code may set StandInStore.Paid = true, which makes purchases go
 // through (ProcessPurchase); non-consumables bought so are delivered again at the next
 // initialization, as a store restores them. The store's price list is Purchasing/prices.json beside
-// the stand-in (product id -> price text), read when the store initializes; tests may set their own.
+// the stand-in (product id -> price text), read when the store initializes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -166,9 +166,6 @@ namespace UnityEngine.Purchasing
         /// <summary>Off: every purchase fails as unpaid. Only test code sets it on.</summary>
         public static bool Paid;
 
-        /// <summary>Localized price strings by product id that tests set; they go before the price list's.</summary>
-        public static readonly Dictionary<string, string> Prices = new Dictionary<string, string>();
-
         /// <summary>The store's price list (Purchasing/prices.json beside the stand-in); a product with no price shows an empty one.</summary>
         private static readonly string PriceListPath = Path.Combine(AppContext.BaseDirectory, "Purchasing", "prices.json");
 
@@ -182,14 +179,11 @@ namespace UnityEngine.Purchasing
         internal StandInStore(IStoreListener listener, List<ProductDefinition> definitions)
         {
             this.listener = listener;
-            Dictionary<string, string> listed = JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(PriceListPath));
+            Dictionary<string, string> prices = JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(PriceListPath));
             collection = new ProductCollection(definitions.ConvertAll(d =>
             {
                 string price;
-                if (!Prices.TryGetValue(d.id, out price))
-                {
-                    listed.TryGetValue(d.id, out price);
-                }
+                prices.TryGetValue(d.id, out price);
                 return new Product(d, new ProductMetadata(price ?? string.Empty));
             }).ToArray());
         }
@@ -240,7 +234,6 @@ namespace UnityEngine.Purchasing
         internal static void Reset()
         {
             Paid = false;
-            Prices.Clear();
             owned.Clear();
         }
     }
