@@ -18,7 +18,6 @@ namespace UnityEngine
         /// <summary>The length in seconds of a state at speed 1: there are no clips, so every state has this length.</summary>
         public static float StateLength = 1f;
         public readonly List<string> calls = new List<string>();
-        public float speed = 1f;
 
         public Animator() { s_all.Add(this); }
 
@@ -40,17 +39,10 @@ namespace UnityEngine
         public void Play(int stateNameHash) => calls.Add("Play:" + stateNameHash);
         public void Play(int stateNameHash, int layer, float normalizedTime) => calls.Add("Play:" + stateNameHash + "@" + normalizedTime);
 
-        // The state plays for StateLength scaled by speed.
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { m_length = StateLength / Mathf.Max(speed, 1e-6f) };
+        // Every state plays for StateLength.
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { m_length = StateLength };
 
-        public void SetTrigger(string name) => SetTrigger(StringToHash(name));
         public void SetTrigger(int id) => calls.Add("SetTrigger:" + id);
-        public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
-        public void SetBool(int id, bool value) => calls.Add("SetBool:" + id + "=" + value);
-        public void SetInteger(string name, int value) => SetInteger(StringToHash(name), value);
-        public void SetInteger(int id, int value) => calls.Add("SetInteger:" + id + "=" + value);
-        public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
-        public void SetFloat(int id, float value) => calls.Add("SetFloat:" + id + "=" + value);
 
         // After the frame's Update: scripts beside an enabled animator get OnAnimatorMove.
         internal static void Move()

@@ -74,7 +74,6 @@ namespace UnityEngine
         {
             Debug.Log("Application.Quit");
             QuitCount++;
-            Lifecycle.s_behaviours.ToList().ForEach(mb => Lifecycle.Call(mb, "OnApplicationQuit"));
             PlayerPrefs.Save();
         }
 
@@ -86,7 +85,6 @@ namespace UnityEngine
     {
         static int s_level = 5;
         public static void SetQualityLevel(int index) => s_level = index;
-        public static int GetQualityLevel() => s_level;
     }
 
     public static class PlayerPrefs

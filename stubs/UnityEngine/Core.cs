@@ -16,7 +16,6 @@ namespace UnityEngine
     {
         public static event Action FrameHooks;
         public static readonly List<string> Log = new List<string>();
-        public static TaskScheduler FrameScheduler => s_scheduler;
         static readonly FrameTaskScheduler s_scheduler = new FrameTaskScheduler();
 
         /// <summary>One frame of deltaTime seconds.</summary>
@@ -30,7 +29,6 @@ namespace UnityEngine
             Lifecycle.RunInvokes();
             Animator.Move();
             FrameHooks?.Invoke();
-            Lifecycle.LateUpdate();
             GUILayout.Pass();
             Lifecycle.RunCoroutines(true);
             UI.Graphic.RebuildDirty();
@@ -72,14 +70,11 @@ namespace UnityEngine
         {
             readonly ConcurrentQueue<Task> m_queue = new ConcurrentQueue<Task>();
             internal readonly ThreadLocal<Task> m_inline = new ThreadLocal<Task>();
-            [ThreadStatic] static int s_running;
 
             protected override void QueueTask(Task task) => m_queue.Enqueue(task);
             protected override bool TryExecuteTaskInline(Task task, bool taskWasPreviouslyQueued)
             {
-                if (task != m_inline.Value && !(taskWasPreviouslyQueued && s_running > 0)) return false;
-                s_running++;
-                try { return TryExecuteTask(task); } finally { s_running--; }
+                return task == m_inline.Value && TryExecuteTask(task);
             }
             protected override IEnumerable<Task> GetScheduledTasks() => m_queue.ToArray();
             internal void RunQueued()

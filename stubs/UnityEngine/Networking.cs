@@ -32,7 +32,6 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequest
     {
-        public enum Result { InProgress, Success, ConnectionError, ProtocolError }
         static readonly HttpClient s_client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
         readonly Dictionary<string, string> m_headers = new Dictionary<string, string>();
 
@@ -40,12 +39,8 @@ namespace UnityEngine.Networking
         public int timeout;
         public UploadHandler uploadHandler;
         public DownloadHandler downloadHandler;
-        public long responseCode { get; private set; }
-        public string error { get; private set; }
-        public Result result { get; private set; }
-        public bool isDone { get; private set; }
-        public bool isNetworkError => result == Result.ConnectionError;
-        public bool isHttpError => result == Result.ProtocolError;
+        public bool isNetworkError { get; private set; }
+        public bool isHttpError { get; private set; }
 
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerBuffer() };
@@ -69,7 +64,7 @@ namespace UnityEngine.Networking
             var op = new UnityWebRequestAsyncOperation();
             if (Application.internetReachability == NetworkReachability.NotReachable)
             {
-                op.Complete(() => { error = "Cannot connect to destination host"; result = Result.ConnectionError; isDone = true; });
+                op.Complete(() => isNetworkError = true);
                 return op;
             }
             var request = new HttpRequestMessage(new HttpMethod(method), MapHost(url));
@@ -83,18 +78,11 @@ namespace UnityEngine.Networking
             var cts = timeout > 0 ? new CancellationTokenSource(TimeSpan.FromSeconds(timeout)) : new CancellationTokenSource();
             s_client.SendAsync(request, cts.Token).ContinueWith(async t =>
             {
-                Result r; long code = 0; string err = null; byte[] body = null;
-                if (t.IsFaulted || t.IsCanceled) { r = Result.ConnectionError; err = t.IsCanceled ? "Request timeout" : t.Exception.InnerException.Message; }
-                else
-                {
-                    code = (long)t.Result.StatusCode;
-                    try { body = await t.Result.Content.ReadAsByteArrayAsync(); } catch (Exception e) { err = e.Message; }
-                    r = err != null ? Result.ConnectionError : code >= 400 ? Result.ProtocolError : Result.Success;
-                    if (code >= 400) err = "HTTP/1.1 " + code + " " + t.Result.ReasonPhrase;
-                }
+                bool net = t.IsFaulted || t.IsCanceled, http = !net && !t.Result.IsSuccessStatusCode; byte[] body = null;
+                if (!net) try { body = await t.Result.Content.ReadAsByteArrayAsync(); } catch (Exception) { net = true; }
                 op.Complete(() =>
                 {
-                    responseCode = code; error = err; result = r; isDone = true;
+                    isNetworkError = net; isHttpError = http;
                     if (downloadHandler != null) downloadHandler.m_data = body;
                 });
             }, TaskScheduler.Default);

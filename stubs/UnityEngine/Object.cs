@@ -34,15 +34,8 @@ namespace UnityEngine
         }
 
         public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent, false);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Instantiate((Object)original, parent, worldPositionStays);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Instantiate((Object)original, position, rotation, parent);
-        public static Object Instantiate(Object original) => Cloner.Clone(original, null, false, null);
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, false, null);
-        public static Object Instantiate(Object original, Transform parent, bool worldPositionStays) => Cloner.Clone(original, parent, worldPositionStays, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, null, false, (position, rotation));
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Cloner.Clone(original, parent, false, (position, rotation));
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent);
+        public static Object Instantiate(Object original) => Cloner.Clone(original, null);
     }
 
     public class GameObject : Object
@@ -157,19 +150,12 @@ namespace UnityEngine
             co.Step();
             return co;
         }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.m_done = true; }
-        public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in Lifecycle.s_coroutines) if (c.m_owner == this && c.m_stack.Contains(routine)) c.m_done = true; }
-        public void StopAllCoroutines() { foreach (Coroutine c in Lifecycle.s_coroutines) if (c.m_owner == this) c.m_done = true; }
 
         public void Invoke(string methodName, float time) => Lifecycle.s_invokes.Add(new Lifecycle.Invocation { owner = this, method = methodName, due = Time.time + time });
-        public void CancelInvoke() => Lifecycle.s_invokes.RemoveAll(i => i.owner == this);
-        public void CancelInvoke(string methodName) => Lifecycle.s_invokes.RemoveAll(i => i.owner == this && i.method == methodName);
-        public bool IsInvoking(string methodName) => Lifecycle.s_invokes.Any(i => i.owner == this && i.method == methodName);
     }
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
@@ -191,7 +177,7 @@ namespace UnityEngine
         public Vector3 localPosition { get => m_localPosition; set => m_localPosition = value; }
         public Quaternion localRotation { get => m_localRotation; set => m_localRotation = value; }
         public Vector3 localScale { get => m_localScale; set => m_localScale = value; }
-        public Vector3 localEulerAngles { get => m_localRotation.eulerAngles; set => m_localRotation = Quaternion.Euler(value); }
+        public Vector3 localEulerAngles => m_localRotation.eulerAngles;
         public Vector3 lossyScale => m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale);
         public Quaternion rotation
         {
@@ -203,8 +189,8 @@ namespace UnityEngine
             get => m_parent == null ? m_localPosition : m_parent.TransformPoint(m_localPosition);
             set => m_localPosition = m_parent == null ? value : m_parent.InverseTransformPoint(value);
         }
-        public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
-        public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
+        public Vector3 forward { set => rotation = Quaternion.LookRotation(value, Vector3.up); }
+        public Vector3 up { set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
         public Vector3 InverseTransformPoint(Vector3 p)
@@ -214,12 +200,11 @@ namespace UnityEngine
         }
         public void Translate(Vector3 t) => position += rotation * t;
 
-        public Transform parent { get => m_parent; set => SetParent(value, true); }
+        public Transform parent => m_parent;
         public Transform root => m_parent == null ? this : m_parent.root;
         public int childCount => m_children.Count;
         public Transform GetChild(int index) => m_children[index];
         public IEnumerator GetEnumerator() => m_children.ToList().GetEnumerator();
-        public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == m_parent && !ReferenceEquals(p, null)) return;
@@ -389,11 +374,6 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in s_behaviours.ToList()) if (mb.m_started && Live(mb)) Call(mb, "Update");
         }
 
-        internal static void LateUpdate()
-        {
-            foreach (MonoBehaviour mb in s_behaviours.ToList()) if (mb.m_started && Live(mb)) Call(mb, "LateUpdate");
-        }
-
         internal static void RunCoroutines(bool endOfFrame)
         {
             foreach (Coroutine co in s_coroutines.ToList()) co.Resume(endOfFrame);
@@ -437,17 +417,9 @@ namespace UnityEngine
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         static readonly Assembly s_engine = typeof(Object).Assembly;
 
-        internal static Object Clone(Object original, Transform parent, bool worldStays, (Vector3 p, Quaternion r)? at)
+        internal static Object Clone(Object original, Transform parent)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
-            if (!(original is GameObject) && !(original is Component))
-            {
-                var copy = (Object)Activator.CreateInstance(original.GetType(), true);
-                var m = new Dictionary<Object, Object> { [original] = copy };
-                CopyFields(original, copy, m, 0);
-                copy.m_name = original.name + "(Clone)";
-                return copy;
-            }
             GameObject src = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<Object, Object>();
             GameObject root = Build(src, map);
@@ -455,8 +427,6 @@ namespace UnityEngine
             foreach (var pair in map.ToList()) if (pair.Key is Component c) CopyFields(c, pair.Value, map, 0);
             Transform tr = root.transform;
             if (parent != null) tr.SetParent(parent, false);
-            if (at != null) { tr.position = at.Value.p; tr.rotation = at.Value.r; }
-            else if (worldStays && parent != null) { tr.position = src.transform.position; tr.rotation = src.transform.rotation; }
             foreach (GameObject g in map.Keys.OfType<GameObject>().Select(g => (GameObject)map[g]).ToList()) g.m_asset = false;
             Activate(root);
             return map[original];
@@ -527,9 +497,6 @@ namespace UnityEngine
             if (v is Object o) return map.TryGetValue(o, out Object m) ? m : o;
             Type t = v.GetType();
             if (t.IsPrimitive || t.IsEnum || v is string || depth > 10) return v;
-            if (v is Delegate d)
-                return Delegate.Combine(d.GetInvocationList().Select(x => x.Target is Object ot && map.TryGetValue(ot, out Object nt)
-                    ? Delegate.CreateDelegate(x.GetType(), nt, x.Method) : x).ToArray());
             if (v is Array a)
             {
                 var na = Array.CreateInstance(t.GetElementType(), a.Length);

@@ -72,7 +72,7 @@ namespace UnityEngine
     public class CanvasGroup : Behaviour
     {
         public float alpha = 1f;
-        public bool interactable = true, blocksRaycasts = true, ignoreParentGroups;
+        public bool blocksRaycasts = true;
     }
 
     public struct UIVertex
@@ -87,27 +87,11 @@ namespace UnityEngine
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     public abstract class UnityEventBase
     {
         internal readonly List<Delegate> m_calls = new List<Delegate>();
-    }
-
-    [Serializable]
-    public class UnityEvent : UnityEventBase
-    {
-        public void AddListener(UnityAction call) => m_calls.Add(call);
-        public void Invoke() { foreach (UnityAction a in m_calls.ToList()) a(); }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0> call) => m_calls.Add(call);
-        public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in m_calls.ToList()) a(arg0); }
     }
 
     [Serializable]
@@ -123,11 +107,7 @@ namespace UnityEngine.EventSystems
     public interface IEventSystemHandler { }
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
     public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-    public class PointerEventData
-    {
-        public Vector2 position;
-    }
+    public class PointerEventData { }
 
     public class UIBehaviour : MonoBehaviour
     {
@@ -174,7 +154,7 @@ namespace UnityEngine.UI
         internal readonly List<UIVertex> m_mesh = new List<UIVertex>();
 
         public virtual Color color { get => m_Color; set { m_Color = value; SetVerticesDirty(); } }
-        public virtual Material material { get => m_Material; set { m_Material = value; SetVerticesDirty(); } }
+        public virtual Material material { set { m_Material = value; SetVerticesDirty(); } }
         public RectTransform rectTransform => (RectTransform)transform;
 
         public virtual void SetVerticesDirty() => s_dirty.Add(this);
@@ -214,10 +194,9 @@ namespace UnityEngine.UI
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
         [SerializeField] Sprite m_Sprite;
-        [NonSerialized] Sprite m_OverrideSprite;
         public Type type = Type.Simple;
         public Sprite sprite { get => m_Sprite; set { m_Sprite = value; SetVerticesDirty(); } }
-        public Sprite overrideSprite { get => m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; set { m_OverrideSprite = value; SetVerticesDirty(); } }
+        public Sprite overrideSprite => m_Sprite;
     }
 
     public class Text : Graphic
@@ -342,37 +321,21 @@ namespace UnityEngine.UI
         [SerializeField] bool m_Interactable = true;
         public Graphic targetGraphic;
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
-        public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
-        // Interactable when it and every CanvasGroup above it are.
-        public bool IsInteractable()
-        {
-            for (Transform t = transform; t != null; t = t.parent)
-                foreach (CanvasGroup g in t.GetComponents<CanvasGroup>()) if (!g.interactable) return false;
-            return m_Interactable;
-        }
+        public Image image => targetGraphic as Image;
     }
 
-    public class Button : Selectable, IPointerClickHandler
-    {
-        [Serializable] public class ButtonClickedEvent : UnityEvent { }
-        public ButtonClickedEvent onClick = new ButtonClickedEvent();
-        public void OnPointerClick(PointerEventData eventData) { if (IsActive() && IsInteractable()) onClick.Invoke(); }
-    }
+    public class Button : Selectable { }
 
     public class Slider : Selectable
     {
-        [Serializable] public class SliderEvent : UnityEvent<float> { }
         [SerializeField] float m_Value, m_MinValue, m_MaxValue = 1f;
-        public SliderEvent onValueChanged = new SliderEvent();
         public float value
         {
             get => m_Value;
             set
             {
                 float v = Mathf.Clamp(value, m_MinValue, m_MaxValue);
-                if (m_Value == v) return;
                 m_Value = v;
-                onValueChanged.Invoke(v);
             }
         }
     }
@@ -385,6 +348,6 @@ namespace UnityEngine.UI
 
     public class LayoutElement : UIBehaviour
     {
-        public float preferredWidth = -1, preferredHeight = -1;
+        public float preferredHeight = -1;
     }
 }
