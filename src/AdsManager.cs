@@ -97,6 +97,8 @@ public class AdsManager : MonoBehaviour {
                 var options = new ShowOptions {
                     resultCallback = HandleUnityAdsResult
                 };
+                // the timeout covers the wait for an ad, not the ad itself
+                Timing.KillCoroutines(coroutineStartWaitTimeout);
                 Advertisement.Show(ADS_PLACEMENID_REWARDVIDEO, options);
             } else {
                 Debug.LogErrorFormat("unity ads IsReady=false");
@@ -128,6 +130,11 @@ public class AdsManager : MonoBehaviour {
 
     private void HandleAdmobLoaded(object sender, EventArgs args) {
         MonoBehaviour.print("HandleAdmobLoaded");
+        // an ad loaded after the timeout has reported failure is not shown
+        if (!isAdShown) {
+            return;
+        }
+        Timing.KillCoroutines(coroutineStartWaitTimeout);
         rewardBasedVideo.Show();
     }
 

@@ -211,7 +211,7 @@ public class IndexSetUI : ZalvanoUIBase
             units[i].UpdateBg((idx == i) ? true : false);
         }
 
-        if (indexSetType == IndexSetTable.IndexSetType.chara)
+        if (indexSetType == IndexSetTable.IndexSetType.chara || indexSetType == IndexSetTable.IndexSetType.defaultChara)
         {
             nowCharaId = units[idx].m_IndexSetData.id;
         }

@@ -52,6 +52,8 @@ public class PartnerAnimController : MonoBehaviour {
 
         } else {
             this.animator.Play(HASH_PARTNER_MOVEOUT);
+            // the state info is that of the old state until the animator updates
+            this.animator.Update(0f);
 
             animDuration = this.animator.GetCurrentAnimatorStateInfo(0).length;
             GameObject.Destroy(this.gameObject, animDuration);

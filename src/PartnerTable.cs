@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 
 public class PartnerData
@@ -78,19 +79,19 @@ public class PartnerTable : TableBase
             partnerData.icon = p_dicRowObj[FIELD_ICON];
             partnerData.star = int.Parse(p_dicRowObj[FIELD_STAR]);
             partnerData.element = (ZalvanoElement)Enum.Parse(typeof(ZalvanoElement), p_dicRowObj[FIELD_ELEMENT]);
-            partnerData.atkmod = float.Parse(p_dicRowObj[FIELD_ATKMOD]);
-            partnerData.atkpen = float.Parse(p_dicRowObj[FIELD_ATKPEN]);
+            partnerData.atkmod = float.Parse(p_dicRowObj[FIELD_ATKMOD], CultureInfo.InvariantCulture);
+            partnerData.atkpen = float.Parse(p_dicRowObj[FIELD_ATKPEN], CultureInfo.InvariantCulture);
             partnerData.skill1name = LocalizationManager.instance.GetString(p_dicRowObj[FIELD_SKILLNAME_1]);
             partnerData.skill1des = LocalizationManager.instance.GetString(p_dicRowObj[FIELD_SKILLDES_1]);
             partnerData.skill1icon = p_dicRowObj[FIELD_SKILLICON_1];
             partnerData.skill1type = (PartnerSkillType)Enum.Parse(typeof(PartnerSkillType), p_dicRowObj[FIELD_SKILLTYPE_1]);
-            partnerData.skill1value = float.Parse(p_dicRowObj[FIELD_SKILLVALUE_1]);
+            partnerData.skill1value = float.Parse(p_dicRowObj[FIELD_SKILLVALUE_1], CultureInfo.InvariantCulture);
             partnerData.skill1getrank = int.Parse(p_dicRowObj[FIELD_SKILLGETRANK_1]);
             partnerData.skill2name = LocalizationManager.instance.GetString(p_dicRowObj[FIELD_SKILLNAME_2]);
             partnerData.skill2des = LocalizationManager.instance.GetString(p_dicRowObj[FIELD_SKILLDES_2]);
             partnerData.skill2icon = p_dicRowObj[FIELD_SKILLICON_2];
             partnerData.skill2type = (PartnerSkillType)Enum.Parse(typeof(PartnerSkillType), p_dicRowObj[FIELD_SKILLTYPE_2]);
-            partnerData.skill2value = float.Parse(p_dicRowObj[FIELD_SKILLVALUE_2]);
+            partnerData.skill2value = float.Parse(p_dicRowObj[FIELD_SKILLVALUE_2], CultureInfo.InvariantCulture);
             partnerData.skill2getrank = int.Parse(p_dicRowObj[FIELD_SKILLGETRANK_2]);
             partnerData.visible = int.Parse(p_dicRowObj[FIELD_VISABLE]);
             partnerData.order = int.Parse(p_dicRowObj[FIELD_ORDER]);

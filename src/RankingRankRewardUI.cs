@@ -34,8 +34,8 @@ public class RankingRankRewardUI : RankingRewardUI {
                     ZalvanoPlayerData.instance.AddItemCount(itemData.id, rankRewardData.counts[i]);
                     break;
                 case ItemCategory.sp:
-                    updateSp = rankRewardData.counts[i];
-                    ZalvanoPlayerData.instance.SP = (ObscuredLong)((long)ZalvanoPlayerData.instance.SP + updateSp);
+                    updateSp += rankRewardData.counts[i];
+                    ZalvanoPlayerData.instance.SP = (ObscuredLong)((long)ZalvanoPlayerData.instance.SP + rankRewardData.counts[i]);
                     break;
                 case ItemCategory.violet:
                     ZalvanoPlayerData.instance.Violet = (ObscuredLong)((long)ZalvanoPlayerData.instance.Violet + rankRewardData.counts[i]);

@@ -29,6 +29,7 @@ public class RankingRewardUI : ZalvanoUIBase {
             RankingRewardUnit tempUnit = Instantiate(unit);
             switch (trialRewardData.types[i]) {
                 case DropgroupType.none:
+                    Destroy(tempUnit.gameObject);
                     break;
                 case DropgroupType.normal: {
                         bool goNext = false;
@@ -42,8 +43,8 @@ public class RankingRewardUI : ZalvanoUIBase {
                                 ZalvanoPlayerData.instance.AddItemCount(itemData.id, trialRewardData.counts[i]);
                                 break;
                             case ItemCategory.sp:
-                                updateSp = trialRewardData.counts[i];
-                                ZalvanoPlayerData.instance.SP = (ObscuredLong)((long)ZalvanoPlayerData.instance.SP + updateSp);
+                                updateSp += trialRewardData.counts[i];
+                                ZalvanoPlayerData.instance.SP = (ObscuredLong)((long)ZalvanoPlayerData.instance.SP + trialRewardData.counts[i]);
                                 break;
                             case ItemCategory.violet:
                                 ZalvanoPlayerData.instance.Violet = (ObscuredLong)((long)ZalvanoPlayerData.instance.Violet + trialRewardData.counts[i]);

@@ -198,6 +198,9 @@ public class RankingTopUI : ZalvanoUIBase
                 if (!isSuccess)
                 {
                     Debug.LogError("DayChangeCheck fail.");
+                    // the overlay goes, so that the check below opens a new one and asks again
+                    interConectUI.OnClickCloseBtn();
+                    interConectUI = null;
                 }
                 else
                 {
@@ -279,7 +282,7 @@ public class RankingTopUI : ZalvanoUIBase
     private IEnumerator<float> OnStartUpdateEndTime()
     {
         // 21時なのだが、、、
-        long countTime = ZalvanoPlayerData.ToUnixTime(DateTime.Today.AddHours(21));
+        long countTime = ZalvanoPlayerData.ToUnixTime(DateTime.Today.AddHours(DateTime.Now.Hour < 21 ? 21 : 45));
         while (true)
         {
             yield return Timing.WaitForSeconds(1f);

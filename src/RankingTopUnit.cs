@@ -30,28 +30,29 @@ public class RankingTopUnit : MonoBehaviour
 
     public void LoadTrophy()
     {
+        string iconName;
         if (idx > 50)
         {
-            ranking_icon_name = string.Format(ranking_icon_name, 5);
+            iconName = string.Format(ranking_icon_name, 5);
         }
         else if (idx > 20)
         {
-            ranking_icon_name = string.Format(ranking_icon_name, 4);
+            iconName = string.Format(ranking_icon_name, 4);
         }
         else if (idx > 10)
         {
-            ranking_icon_name = string.Format(ranking_icon_name, 3);
+            iconName = string.Format(ranking_icon_name, 3);
         }
         else if (idx > 1)
         {
-            ranking_icon_name = string.Format(ranking_icon_name, 2);
+            iconName = string.Format(ranking_icon_name, 2);
         }
         else
         {
-            ranking_icon_name = string.Format(ranking_icon_name, 1);
+            iconName = string.Format(ranking_icon_name, 1);
         }
 
-        ResourceManager.instance.Load(ranking_icon_name, (obj) =>
+        ResourceManager.instance.Load(iconName, (obj) =>
         {
             var go = Instantiate(obj) as GameObject;
             go.transform.SetParent(transform, false);

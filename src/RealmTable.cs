@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 
 public class RealmData
 {
@@ -65,7 +66,7 @@ public class RealmTable : TableBase
             data.star = int.Parse(p_dicRowObj[FIELD_STAR]);
             data.starWeight = int.Parse(p_dicRowObj[FIELD_STAR_WEIGHT]);
             data.level = int.Parse(p_dicRowObj[FIELD_LEVEL]);
-            data.time = double.Parse(p_dicRowObj[FIELD_TIME]);
+            data.time = double.Parse(p_dicRowObj[FIELD_TIME], CultureInfo.InvariantCulture);
             data.areaId = int.Parse(p_dicRowObj[FIELD_AREA_ID]);
             data.sp = int.Parse(p_dicRowObj[FIELD_SP]);
             data.types[(int)RewardIndex.FIRST] = (DropgroupType)System.Enum.Parse(typeof(DropgroupType), p_dicRowObj[FIELD_TYPE_1]);

@@ -53,7 +53,11 @@ public class SettingsSaveUI : ZalvanoUIBase
         {
             UnityEngine.Debug.LogError(msg);
             string msg2;
-            if (returnCode == ZalvanoLoginManager.ReturnCode.User_Cancel)
+            if (isSuccess)
+            {
+                msg2 = LocalizationManager.instance.GetString("SETTINGSUI_ALREADY_LOGIN", false);
+            }
+            else if (returnCode == ZalvanoLoginManager.ReturnCode.User_Cancel)
             {
                 msg2 = LocalizationManager.instance.GetString("SETTINGSUI_USER_CANCEL", false);
             }
@@ -295,8 +299,10 @@ public class SettingsSaveUI : ZalvanoUIBase
         else
         {
             UnityEngine.Debug.LogError("OnSaveLastLoadTimeResult: fail");
-            // If the timestamp cannot be stored, the pending restore is discarded.
+            // If the timestamp cannot be stored, the pending restore is discarded and the load
+            // fails.
             loadResultMsg = null;
+            OnLoadResult(false, "OnSaveLastLoadTimeResult: fail");
         }
     }
 

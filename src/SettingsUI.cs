@@ -249,6 +249,7 @@ public class SettingsUI : ZalvanoUIBase
             catch
             {
                 Debug.LogError("SaveDataAndQuit: Parse save text failed");
+                OnLoadResult(false, msg);
                 return;
             }
             TimeSpan ts = DateTime.UtcNow - tmpData.GetLastLoadTime();
@@ -318,6 +319,7 @@ public class SettingsUI : ZalvanoUIBase
         {
             Debug.LogError("OnSaveLastLoadTimeResult: fail");
             this.loadResultMsg = null;
+            OnLoadResult(false, null);
         }
     }
 

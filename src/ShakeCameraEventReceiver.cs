@@ -49,6 +49,7 @@ public class ShakeCameraEventReceiver : MonoBehaviour {
                 break;
         }
 
+        Timing.KillCoroutines(this.coroutineHandle);
         this.coroutineHandle = Timing.RunCoroutine(StartShakeCamera(shakeAmountX, shakeAmountY, shakeTime));
     }
 

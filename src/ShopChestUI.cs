@@ -90,15 +90,17 @@ public class ShopChestUI : ZalvanoUIBase {
 
         isTutorial = p_isTutorial;
         btnSkip.gameObject.SetActive(!isTutorial);
+        groupId = p_groupId;
+        closeCb = p_cb;
 
         if (!isTutorial) {
             if (ZalvanoPlayerData.instance.Violet < ZalvanoDefineScriptableObject.instance.gachaCost) {
+                canTouch = true;
                 OnClickCloseBtn();
+                return;
             }
         }
 
-        groupId = p_groupId;
-        closeCb = p_cb;
         Timing.RunCoroutine(OnStartSetupChestData());
     }
 

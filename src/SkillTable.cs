@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -93,12 +94,12 @@ public class SkillTable : TableBase{
             data.skill_des = LocalizationManager.instance.GetString(objData[FIELD_SKILL_DES]);
             data.skill_icon = objData[FIELD_SKILL_ICON];
             data.anim = objData[FIELD_ANIM];
-            data.power = float.Parse(objData[FIELD_POWER]);
+            data.power = float.Parse(objData[FIELD_POWER], CultureInfo.InvariantCulture);
             data.cost = int.Parse(objData[FIELD_COST]);
-            data.cd = float.Parse(objData[FIELD_CD]);
-            data.gcd = float.Parse(objData[FIELD_GCD]);
+            data.cd = float.Parse(objData[FIELD_CD], CultureInfo.InvariantCulture);
+            data.gcd = float.Parse(objData[FIELD_GCD], CultureInfo.InvariantCulture);
             data.rune_type = (RuneType)Enum.Parse(typeof(RuneType), objData[FIELD_RUNE_TYPE]);
-            data.rune_value = float.Parse(objData[FIELD_RUNE_VALUE]);
+            data.rune_value = float.Parse(objData[FIELD_RUNE_VALUE], CultureInfo.InvariantCulture);
             data.rune_name = LocalizationManager.instance.GetString(objData[FIELD_RUNE_NAME]);
             data.rune_effect_type = (RuneEffectType)Enum.Parse(typeof(RuneEffectType), objData[FIELD_RUNE_EFFECT_TYPE]);
             data.rune_des = LocalizationManager.instance.GetString(objData[FIELD_RUNE_DES]);

@@ -100,9 +100,7 @@ public class StoryTable : TableBase {
             switch (item.lock_type)
             {
                 case "zalvano_level":
-                    if (ZalvanoPlayerData.instance.GetCharacterData(CharacterID.Zalvano).Level < item.lock_value) {
-                        item.isLock = true;
-                    }
+                    item.isLock = ZalvanoPlayerData.instance.GetCharacterData(CharacterID.Zalvano).Level < item.lock_value;
                     return item;
                 default:
                     Debug.LogError("GetLastMainStory: error lock_type=" + item.lock_type);

@@ -104,6 +104,7 @@ public class WeaponIconUI : MonoBehaviour {
         if (imageLv != null) {
             if (level >= 0) {
                 textLv.text = level.ToString();
+                textLv.gameObject.SetActive(true);
                 imageLv.SetActive(true);
             } else {
                 textLv.gameObject.SetActive(false);

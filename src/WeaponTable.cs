@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 
 public class WeaponTable : TableBase
 {
@@ -52,18 +53,18 @@ public class WeaponTable : TableBase
             data.star = int.Parse(p_dicRowObj[FIELD_STAR]);
             data.category = (WeaponCategory)Enum.Parse(typeof(WeaponCategory), p_dicRowObj[FIELD_CATEGORY]);
             data.element = (ZalvanoElement)Enum.Parse(typeof(ZalvanoElement), p_dicRowObj[FIELD_ELEMENT]);
-            data.atkMod = float.Parse(p_dicRowObj[FIELD_ATK_MOD]);
-            data.spMod = float.Parse(p_dicRowObj[FIELD_SP_MOD]);
+            data.atkMod = float.Parse(p_dicRowObj[FIELD_ATK_MOD], CultureInfo.InvariantCulture);
+            data.spMod = float.Parse(p_dicRowObj[FIELD_SP_MOD], CultureInfo.InvariantCulture);
             data.skill1name = LocalizationManager.instance.GetString(p_dicRowObj[FIELD_SKILLNAME_1]);
             data.skill1des = LocalizationManager.instance.GetString(p_dicRowObj[FIELD_SKILLDES_1]);
             data.skill1icon = p_dicRowObj[FIELD_SKILLICON_1];
             data.skill1type = (WeaponSkillType)Enum.Parse(typeof(WeaponSkillType), p_dicRowObj[FIELD_SKILLTYPE_1]);
-            data.skill1value = float.Parse(p_dicRowObj[FIELD_SKILLVALUE_1]);
+            data.skill1value = float.Parse(p_dicRowObj[FIELD_SKILLVALUE_1], CultureInfo.InvariantCulture);
             data.skill2name = LocalizationManager.instance.GetString(p_dicRowObj[FIELD_SKILLNAME_2]);
             data.skill2des = LocalizationManager.instance.GetString(p_dicRowObj[FIELD_SKILLDES_2]);
             data.skill2icon = p_dicRowObj[FIELD_SKILLICON_2];
             data.skill2type = (WeaponSkillType)Enum.Parse(typeof(WeaponSkillType), p_dicRowObj[FIELD_SKILLTYPE_2]);
-            data.skill2value = float.Parse(p_dicRowObj[FIELD_SKILLVALUE_2]);
+            data.skill2value = float.Parse(p_dicRowObj[FIELD_SKILLVALUE_2], CultureInfo.InvariantCulture);
             data.icon = p_dicRowObj[FIELD_ICON];
             data.limitWeaponId = int.Parse(p_dicRowObj[FIELD_LIMIT_WEAPON_ID]);
             data.limitItemId1 = int.Parse(p_dicRowObj[FIELD_LIMIT_ITEM_ID_1]);

@@ -139,7 +139,7 @@ public partial class ZalvanoLoginManager : MonoBehaviour
         onLoginResultCallback = result;
         coroutineStartWaitTimeout_1 = Timing.RunCoroutine(StartWaitTimeout_1());
         InitGoogleSignIn();
-        GoogleSignIn.DefaultInstance.SignIn().ContinueWith(OnGoogleAuthenticationFinished);
+        GoogleSignIn.DefaultInstance.SignIn().ContinueWith(OnGoogleAuthenticationFinished, TaskScheduler.FromCurrentSynchronizationContext());
     }
 
     public void CheckGoogleIsLogin()
@@ -151,7 +151,7 @@ public partial class ZalvanoLoginManager : MonoBehaviour
             currentGoogleToken = null;
             onLoginResultCallback = null;
             InitGoogleSignIn();
-            GoogleSignIn.DefaultInstance.SignInSilently().ContinueWith(OnGoogleAuthenticationFinished);
+            GoogleSignIn.DefaultInstance.SignInSilently().ContinueWith(OnGoogleAuthenticationFinished, TaskScheduler.FromCurrentSynchronizationContext());
         }
     }
 
@@ -192,7 +192,7 @@ public partial class ZalvanoLoginManager : MonoBehaviour
     private IEnumerator<float> StartCheckDateChange(string userId, Action<bool, CheckDateChangeData> callback)
     {
         string url = string.Format(API_CHECKDDATECHANGE, userId);
-        UnityWebRequest www = UnityWebRequest.Get(url);
+        using UnityWebRequest www = UnityWebRequest.Get(url);
         yield return Timing.WaitUntilDone(www.SendWebRequest());
         if (!ZalvanoUtility.IsNullOrDestroyed(callback)) // 類似C#的 callback != null 但是Unity6.x版本以上如果callback已被Destroy but不等於null
         {
@@ -203,16 +203,19 @@ public partial class ZalvanoLoginManager : MonoBehaviour
             }
             else
             {
+                CheckDateChangeData jsonResponse;
                 try
                 {
-                    CheckDateChangeData jsonResponse = JsonConvert.DeserializeObject<CheckDateChangeData>(www.downloadHandler.text);
-                    callback(true, jsonResponse);
+                    jsonResponse = JsonConvert.DeserializeObject<CheckDateChangeData>(www.downloadHandler.text);
                 }
                 catch
                 {
                     Debug.LogError("parse failed");
                     callback(false, null);
+                    yield break;
                 }
+                // outside the try, so that an exception of the callback is not taken for a parse failure
+                callback(true, jsonResponse);
             }
         }
     }
@@ -225,7 +228,7 @@ public partial class ZalvanoLoginManager : MonoBehaviour
     private IEnumerator<float> StartUpdateUserInfo(RankingUserData p_RankingUserData, Action<bool, string> callback = null)
     {
         string url = API_UPDATE_USER_INFO;
-        UnityWebRequest www = new UnityWebRequest(url, "POST");
+        using UnityWebRequest www = new UnityWebRequest(url, "POST");
         RankingUserData dataChangeRequest = p_RankingUserData;
         string json = UnityEngine.JsonUtility.ToJson(dataChangeRequest);
         byte[] jsonRaw = System.Text.Encoding.UTF8.GetBytes(json);
@@ -243,17 +246,19 @@ public partial class ZalvanoLoginManager : MonoBehaviour
             }
             else
             {
+                string jsonResponse;
                 try
                 {
                     // 取得回傳資訊
-                    string jsonResponse = www.downloadHandler.text;
-                    callback.Invoke(true, jsonResponse);
+                    jsonResponse = www.downloadHandler.text;
                 }
                 catch
                 {
                     Debug.LogError("parse failed");
                     callback.Invoke(false, null);
+                    yield break;
                 }
+                callback.Invoke(true, jsonResponse);
             }
         }
     }
@@ -268,7 +273,7 @@ public partial class ZalvanoLoginManager : MonoBehaviour
     {
         string orderStr = order ? "asc" : "desc";
         string url = string.Format(API_GETRANKING, userId, orderStr, dayOffset);
-        var www = UnityWebRequest.Get(url);
+        using var www = UnityWebRequest.Get(url);
         www.timeout = timeout;
         yield return Timing.WaitUntilDone(www.SendWebRequest());
         if (!ZalvanoUtility.IsNullOrDestroyed(callback)) // 類似C#的 callback != null 但是Unity6.x版本以上如果callback已被Destroy but不等於null
@@ -280,24 +285,26 @@ public partial class ZalvanoLoginManager : MonoBehaviour
             }
             else
             {
+                object jsonResponse;
                 try
                 {
-                    if (www.downloadHandler.text.Contains("block"))
+                    // a block answer is the one with a block field
+                    if (JsonConvert.DeserializeObject<Block>(www.downloadHandler.text).block != null)
                     {
-                        Block jsonResponse = JsonConvert.DeserializeObject<Block>(www.downloadHandler.text);
-                        callback.Invoke(true, null, jsonResponse);
+                        jsonResponse = JsonConvert.DeserializeObject<Block>(www.downloadHandler.text);
                     }
                     else
                     {
-                        RankingData jsonResponse = JsonConvert.DeserializeObject<RankingData>(www.downloadHandler.text);
-                        callback.Invoke(true, jsonResponse, null);
+                        jsonResponse = JsonConvert.DeserializeObject<RankingData>(www.downloadHandler.text);
                     }
                 }
                 catch
                 {
                     Debug.LogError("parse failed");
                     callback.Invoke(false, null, null);
+                    yield break;
                 }
+                callback.Invoke(true, jsonResponse as RankingData, jsonResponse as Block);
             }
         }
     }
@@ -318,7 +325,7 @@ public partial class ZalvanoLoginManager : MonoBehaviour
             {
                 OnSaveResult(false, null);
             }
-        });
+        }, TaskScheduler.FromCurrentSynchronizationContext());
     }
 
     public void SaveLastLoadTime(long tick, Action<bool> result)
@@ -333,7 +340,7 @@ public partial class ZalvanoLoginManager : MonoBehaviour
             {
                 result(false);
             }
-        });
+        }, TaskScheduler.FromCurrentSynchronizationContext());
     }
 
     public void LoadData(Action<bool, string> result)
@@ -356,7 +363,7 @@ public partial class ZalvanoLoginManager : MonoBehaviour
             {
                 result(false, task.ToString());
             }
-        });
+        }, TaskScheduler.FromCurrentSynchronizationContext());
     }
 
     public static DateTime GetLastSaveTime()
@@ -526,7 +533,7 @@ public partial class ZalvanoLoginManager : MonoBehaviour
             //修復缺少的依賴
             FirebaseApp.FixDependenciesAsync().ContinueWith(task =>
             {
-                if (task.IsCompleted)
+                if (task.IsCompleted && !task.IsFaulted && !task.IsCanceled)
                 {
                     dependencyStatus = FirebaseApp.CheckDependencies();
                     if (dependencyStatus == DependencyStatus.Available)
@@ -546,7 +553,7 @@ public partial class ZalvanoLoginManager : MonoBehaviour
                             task.IsCanceled, task.IsFaulted, task.Exception), 
                         ReturnCode.Firebase_Error);
                 }
-            });
+            }, TaskScheduler.FromCurrentSynchronizationContext());
         }
         else
         {
@@ -671,6 +678,6 @@ public partial class ZalvanoLoginManager : MonoBehaviour
             FirebaseUser newUser = task.Result;
             OnLoginResult(true, "Google signed in successfully: UserId=" + newUser.UserId, ReturnCode.Success);
             PlayerPrefs.SetInt(KEY_AUTO_LOGIN, 1);
-        });
+        }, TaskScheduler.FromCurrentSynchronizationContext());
     }
 }

@@ -155,11 +155,13 @@ public class ZalvanoTypewriterEffect : MonoBehaviour
 						}
                         else
 						{
-							// Inserting adds a character, so the closing tag indices move up by
-							// one.
+							// Inserting adds a character, so the closing tag indices, and the
+							// opening ones not yet reached, move up by one.
 							fullText = fullText.Insert(currentOffset, "\n");
                             colorEndIndex++;
                             iEndIndex++;
+                            if (colorStartIndex >= currentOffset) colorStartIndex++;
+                            if (iStartIndex >= currentOffset) iStartIndex++;
 						}
                         displayText += "\n";
                     }
@@ -174,6 +176,8 @@ public class ZalvanoTypewriterEffect : MonoBehaviour
                         displayText += "\n";
                         colorEndIndex++;
                         iEndIndex++;
+                        if (colorStartIndex >= currentOffset) colorStartIndex++;
+                        if (iStartIndex >= currentOffset) iStartIndex++;
                     }
 				}
 			}
@@ -183,14 +187,16 @@ public class ZalvanoTypewriterEffect : MonoBehaviour
 	}
 
     /// <summary>
-    /// The callback is cleared after it runs, so it fires at most once per StartEffect.
+    /// The callback is cleared before it runs, so it fires at most once per StartEffect and may
+    /// start the next effect.
     /// </summary>
     void OnFinish() {
-        if (onFinishCallback != null) {
-            onFinishCallback ();
-            onFinishCallback = null;
-        }
-
+        Action callback = onFinishCallback;
+        onFinishCallback = null;
         isEnable = false;
+
+        if (callback != null) {
+            callback ();
+        }
     }
 }

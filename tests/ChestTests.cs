@@ -225,6 +225,14 @@ public class ChestTests : GameTestBase {
         Assert.True(ui == null);
         Assert.Equal(10, (long)Player.Violet);
         Assert.Equal(2, Player.GetChestConutByGroup(1));
+
+        // opened short of violet, it closes at once and draws nothing
+        ui = OpenChest(false, 1);
+        Seconds(1);
+        Assert.Equal(2, closed);
+        Assert.True(ui == null);
+        Assert.Equal(10, (long)Player.Violet);
+        Assert.Equal(2, Player.GetChestConutByGroup(1));
     }
 
     // Job 4: closing

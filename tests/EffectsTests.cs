@@ -300,6 +300,13 @@ public class EffectsTests : GameTestBase {
         Assert.Equal(1, finished);
         effect.FinishEffect();
         Assert.Equal(1, finished);
+
+        // a finish callback may start the next line, which then types on
+        text.text = "xy";
+        effect.StartEffect(() => { text.text = "uv"; effect.StartEffect(() => finished++); });
+        Frames(20);
+        Assert.Equal("uv", text.text);
+        Assert.Equal(2, finished);
     }
 
     [Fact]
@@ -319,6 +326,17 @@ public class EffectsTests : GameTestBase {
         Assert.Contains("aaaa \n", shown);
         Assert.Equal("aaaa\nbbbb \ncccc", text.text);
         Assert.Equal(1, finished);
+
+        // a newline put in before a colour tag moves the tag too, so it is still skipped whole
+        text.text = "aaaa bbbb <color=#ff0000>cccc</color>";
+        shown.Clear();
+        effect.StartEffect();
+        for (int i = 0; i < 60; i++) {
+            shown.Add(text.text);
+            Frames(1);
+        }
+        Assert.DoesNotContain(shown, x => x.Contains("#ff0000<"));
+        Assert.Equal("aaaa\nbbbb \n<color=#ff0000>cccc</color>", text.text);
     }
 
     [Fact]

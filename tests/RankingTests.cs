@@ -164,7 +164,7 @@ public class RankingTests : GameTestBase {
     [Fact]
     public void RankingTab_ListsUsersByScoreWithFlagsTrophiesAndOwnRank() {
         PostUser("a", "Alice", "1", 300, 40);
-        PostUser("b", "Bob", "99", 100, 20);
+        PostUser("b", "Bob the blockhead", "99", 100, 20);
         PostUser("c", "Carol", null, 200, 30);
         ZalvanoPlayerData.instance.RankingScores[0] = 150;
 
@@ -173,7 +173,7 @@ public class RankingTests : GameTestBase {
         Assert.Equal(1, LogCount("{\"rankGroup\""));
 
         RankingTopUnit[] units = Enumerable.Range(0, 4).Select(i => top.topUnitParent.GetChild(i).GetComponent<RankingTopUnit>()).ToArray();
-        Assert.Equal(new[] { "Alice", "Carol", "Me", "Bob" }, units.Select(x => x.textName.text));
+        Assert.Equal(new[] { "Alice", "Carol", "Me", "Bob the blockhead" }, units.Select(x => x.textName.text));
         Assert.Equal(new[] { "300", "200", "150", "100" }, units.Select(x => x.textPoint.text));
         Assert.Equal("40", units[0].textPower.text);
         Assert.Equal(new[] { "flag_1", "flag_0", "flag_2", "flag_0" }, units.Select(x => x.imgFlag.sprite.texture.name));
@@ -226,6 +226,21 @@ public class RankingTests : GameTestBase {
         Assert.Equal(3, LogCount("retry to get rank data"));
         Frames(60);
         Assert.Equal(0, top.topUnitParent.childCount);
+        Close(top);
+    }
+
+    // a day check that fails is asked again, and the screen goes on once it is answered
+    [Fact]
+    public void DayCheck_Failed_AskedAgainUntilAnswered() {
+        Down();
+        PlayerPrefs.SetInt(KEY_READ_FIRST_RULE, 1);
+        ZalvanoPlayerData.instance.RankId = "Me";
+        ZalvanoPlayerData.instance.RankFlag = "1";
+        RankingTopUI top = Open<RankingTopUI>("UI/ui_rankingTop", (ui) => ui.Setup(RankingTopUI.RankingCheckState.CreateID));
+        Until(() => LogCount("DayChangeCheck fail.") >= 2);
+        Up();
+        Until(() => top.progressUnitParent.childCount == 5);
+        Until(() => Find<InterConectUI>() == null);
         Close(top);
     }
 

@@ -423,13 +423,43 @@ public class SettingsTests : GameTestBase {
     }
 
     [Fact]
-    public void CloudSaveScreen_NotSignedIn_DecliningClosesIt() {
+    public void CloudSaveScreen_NotSignedIn_SigningInSaysSoDecliningClosesIt() {
         SettingsSaveUI save = Open<SettingsSaveUI>("UI/ui_settings_save");
         Assert.Equal(L("SETTINGSUI_NO_SAVE"), save.textLastSaveTime.text);
         Assert.Equal(L("SETTINGSUI_NEED_LOGIN", true), Last<CommonInfoUI>().textTitle.text);
+        Answer(true);
+        WaitOverlay();
+        Assert.True(ZalvanoLoginManager.instance.IsLogined);
+        Assert.Equal(L("SETTINGSUI_ALREADY_LOGIN"), Last<CommonInfoUI>().textTitle.text);
+        Assert.True(save != null);
+        Answer(true);
+        Seconds(0.5f);
+
+        EngineHost.Call(() => ZalvanoLoginManager.instance.Logout());
+        save = Open<SettingsSaveUI>("UI/ui_settings_save");
         Answer(false);
         Seconds(0.5f);
         Assert.True(save == null);
+    }
+
+    // the load time can't be stored: the restore is dropped and the load fails
+    [Fact]
+    public void CloudLoad_LoadTimeNotStored_ShowsLoadFailed() {
+        SettingsUI settings = OpenSettings();
+        SignIn();
+        PutCloudSave(30, DateTime.UtcNow.AddHours(-25));
+        SettingsSaveUI save = OpenSaveScreen(settings);
+
+        EngineHost.Call(() => save.OnClickBtnLoad());
+        Answer(true);
+        // the database answers the load during the next frame, and the load time a frame later
+        Frames(1);
+        Environment.SetEnvironmentVariable("GAME_NETWORK", "off");
+        WaitOverlay();
+        Assert.Contains(EngineHost.Log, l => l.Contains("OnSaveLastLoadTimeResult: fail"));
+        Assert.Equal(L("SETTINGSUI_LOAD_FAILED"), Last<CommonInfoUI>().textTitle.text);
+        Assert.Equal(0, Application.QuitCount);
+        Assert.Equal(1, Player.GetCurrentCharacterData().Level);
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -58,6 +59,8 @@ public class TableTests : GameTestBase {
         StoryData next = story.GetLastMainStory();
         Assert.Equal("main_1_2", next.id);
         Assert.True(next.isLock);
+        player.GetCharacterData(CharacterID.Zalvano).Level = 5;
+        Assert.False(story.GetLastMainStory().isLock);
         player.ListReadedStoryID.Add("zalvano_1");
         Assert.Equal(new[] { "zalvano_1" }, story.GetReadedSubStory().Select(x => x.id));
 
@@ -98,6 +101,20 @@ public class TableTests : GameTestBase {
 
         Assert.Equal(new[] { 1, 2 }, realm.GetRealmDataList(1).Select(x => x.id));
         Assert.Equal("Lv.10 Fire Golem", realm.dicTableData[1].bossName);
+    }
+
+    // decimals in the tables are read the same where the device's culture writes a decimal comma
+    [Fact]
+    public void Decimals_ReadTheSameUnderACommaCulture() {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try {
+            Assert.Equal(1.2f, Table<PartnerTable>(PartnerTable.TABLE_NAME).dicTableData[101].atkmod);
+            Assert.Equal(1.0f, Table<SkillTable>(SkillTable.TABLE_NAME).GetSkillData(1).power);
+            Assert.Equal(1.5f, Table<WeaponTable>(WeaponTable.TABLE_NAME).dicTableData[2].atkMod);
+        } finally {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

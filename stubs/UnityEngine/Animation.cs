@@ -44,6 +44,9 @@ namespace UnityEngine
 
         public void SetTrigger(int id) => calls.Add("SetTrigger:" + id);
 
+        // Evaluates the animator now, so the state a Play asked for becomes the current one.
+        public void Update(float deltaTime) => calls.Add("Update:" + deltaTime);
+
         // After the frame's Update: scripts beside an enabled animator get OnAnimatorMove.
         internal static void Move()
         {

@@ -17,6 +17,7 @@ namespace UnityEngine
         public static event Action FrameHooks;
         public static readonly List<string> Log = new List<string>();
         static readonly FrameTaskScheduler s_scheduler = new FrameTaskScheduler();
+        static readonly FrameContext s_context = new FrameContext();
 
         /// <summary>One frame of deltaTime seconds.</summary>
         public static void RunFrame(float deltaTime) => Call(() =>
@@ -36,13 +37,16 @@ namespace UnityEngine
             Lifecycle.RunDestroys();
         });
 
-        /// <summary>Runs the action on the frame thread's task scheduler (TaskScheduler.Current is FrameScheduler inside it).</summary>
+        /// <summary>Runs the action on the frame thread's task scheduler (TaskScheduler.Current is FrameScheduler inside it),
+        /// with the main thread's synchronization context, which posts to the next frame.</summary>
         public static void Call(Action action)
         {
             var task = new Task(action);
+            var previous = SynchronizationContext.Current;
             s_scheduler.m_inline.Value = task;
+            SynchronizationContext.SetSynchronizationContext(s_context);
             try { task.RunSynchronously(s_scheduler); }
-            finally { s_scheduler.m_inline.Value = null; }
+            finally { s_scheduler.m_inline.Value = null; SynchronizationContext.SetSynchronizationContext(previous); }
             if (task.IsFaulted) ExceptionDispatchInfo.Capture(task.Exception.InnerException).Throw();
         }
 
@@ -64,6 +68,11 @@ namespace UnityEngine
             Input.Reset();
             StandIns.PlugInFrames.Reset();
             Log.Clear();
+        }
+
+        class FrameContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) => new Task(() => d(state)).Start(s_scheduler);
         }
 
         class FrameTaskScheduler : TaskScheduler

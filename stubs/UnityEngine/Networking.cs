@@ -30,7 +30,7 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         static readonly HttpClient s_client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
         readonly Dictionary<string, string> m_headers = new Dictionary<string, string>();
@@ -89,5 +89,11 @@ namespace UnityEngine.Networking
             return op;
         }
 
+        /// <summary>Releases the request's handlers.</summary>
+        public void Dispose()
+        {
+            uploadHandler = null;
+            downloadHandler = null;
+        }
     }
 }
