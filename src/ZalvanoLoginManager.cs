@@ -289,9 +289,10 @@ public partial class ZalvanoLoginManager : MonoBehaviour
                 try
                 {
                     // a block answer is the one with a block field
-                    if (JsonConvert.DeserializeObject<Block>(www.downloadHandler.text).block != null)
+                    Block block = JsonConvert.DeserializeObject<Block>(www.downloadHandler.text);
+                    if (block.block != null)
                     {
-                        jsonResponse = JsonConvert.DeserializeObject<Block>(www.downloadHandler.text);
+                        jsonResponse = block;
                     }
                     else
                     {

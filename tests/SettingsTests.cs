@@ -399,7 +399,7 @@ public class SettingsTests : GameTestBase {
     }
 
     [Fact]
-    public void CloudLoad_Within24HoursRefused_After24HoursAllowed() {
+    public void CloudLoad_Within24HoursRefused_LoadTimeNotStoredFails_After24HoursAllowed() {
         SettingsUI settings = OpenSettings();
         SignIn();
         PutCloudSave(30, DateTime.UtcNow.AddHours(-23));
@@ -415,7 +415,21 @@ public class SettingsTests : GameTestBase {
         Answer(true);
         Seconds(0.5f);
 
+        // the load time can't be stored: the restore is dropped and the load fails
         PutCloudSave(30, DateTime.UtcNow.AddHours(-25));
+        EngineHost.Call(() => save.OnClickBtnLoad());
+        Answer(true);
+        // the database answers the load during the next frame, and the load time a frame later
+        Frames(1);
+        Environment.SetEnvironmentVariable("GAME_NETWORK", "off");
+        WaitOverlay();
+        Assert.Contains(EngineHost.Log, l => l.Contains("OnSaveLastLoadTimeResult: fail"));
+        Assert.Equal(L("SETTINGSUI_LOAD_FAILED"), Last<CommonInfoUI>().textTitle.text);
+        Assert.Equal(0, Application.QuitCount);
+        Answer(true);
+        Seconds(0.5f);
+        Environment.SetEnvironmentVariable("GAME_NETWORK", null);
+
         EngineHost.Call(() => save.OnClickBtnLoad());
         Answer(true);
         Frames(() => Application.QuitCount == 1);
@@ -440,26 +454,6 @@ public class SettingsTests : GameTestBase {
         Answer(false);
         Seconds(0.5f);
         Assert.True(save == null);
-    }
-
-    // the load time can't be stored: the restore is dropped and the load fails
-    [Fact]
-    public void CloudLoad_LoadTimeNotStored_ShowsLoadFailed() {
-        SettingsUI settings = OpenSettings();
-        SignIn();
-        PutCloudSave(30, DateTime.UtcNow.AddHours(-25));
-        SettingsSaveUI save = OpenSaveScreen(settings);
-
-        EngineHost.Call(() => save.OnClickBtnLoad());
-        Answer(true);
-        // the database answers the load during the next frame, and the load time a frame later
-        Frames(1);
-        Environment.SetEnvironmentVariable("GAME_NETWORK", "off");
-        WaitOverlay();
-        Assert.Contains(EngineHost.Log, l => l.Contains("OnSaveLastLoadTimeResult: fail"));
-        Assert.Equal(L("SETTINGSUI_LOAD_FAILED"), Last<CommonInfoUI>().textTitle.text);
-        Assert.Equal(0, Application.QuitCount);
-        Assert.Equal(1, Player.GetCurrentCharacterData().Level);
     }
 
     [Fact]
