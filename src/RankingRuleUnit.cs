@@ -46,7 +46,7 @@ public class RankingRuleUnit : MonoBehaviour {
             Transform tempTarnsform = imgRewardPos[index];
             ItemData itemData = itemTable[rankRewardData.itemids[index]];
             textRewardCount[index].text = string.Format(formatCountStr, rankRewardData.counts[index].ToString());
-            bool enoughCheck = (int)itemData.category < 7 ? true : false;
+            bool enoughCheck = itemData.category < ItemCategory.diamond ? true : false;
             GameObject ItemIconUi = new GameObject("item" + index);
             ItemIconUi.transform.SetParent(tempTarnsform, false);
             DescriptionItemIconUI itemIconUI = ItemIconUi.AddComponent<DescriptionItemIconUI>();
