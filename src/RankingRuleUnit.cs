@@ -46,12 +46,12 @@ public class RankingRuleUnit : MonoBehaviour {
             Transform tempTarnsform = imgRewardPos[index];
             ItemData itemData = itemTable[rankRewardData.itemids[index]];
             textRewardCount[index].text = string.Format(formatCountStr, rankRewardData.counts[index].ToString());
-            bool enoughCheck = itemData.category < ItemCategory.diamond ? true : false;
+            bool needResize = itemData.category < ItemCategory.diamond ? true : false;
             GameObject ItemIconUi = new GameObject("item" + index);
             ItemIconUi.transform.SetParent(tempTarnsform, false);
             DescriptionItemIconUI itemIconUI = ItemIconUi.AddComponent<DescriptionItemIconUI>();
             itemIconUI.Setup(itemData,-1, true, false);
-            if(enoughCheck) {
+            if(needResize) {
                 ItemIconUi.transform.localScale = new Vector2(0.7f, 0.7f);
             }
         }

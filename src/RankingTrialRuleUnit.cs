@@ -55,14 +55,14 @@ public class RankingTrialRuleUnit : MonoBehaviour
 
             textRewardCount[idx].text = string.Format(count, trialRewardData.counts[idx]);
 
-            bool hideDescription = itemData.category < ItemCategory.diamond;
+            bool needResize = itemData.category < ItemCategory.diamond;
 
             GameObject item = new GameObject("item" + idx);
             item.transform.SetParent(parent, false);
             var ui = item.AddComponent<DescriptionItemIconUI>();
             ui.Setup(itemData, -1, true, false);
 
-            if (hideDescription )
+            if (needResize )
             {
                 item.transform.localScale = new Vector2(0.7f, 0.7f);
             }
