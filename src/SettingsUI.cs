@@ -121,7 +121,7 @@ public class SettingsUI : ZalvanoUIBase
     {
         while (true)
         {
-            TimeSpan ts = new TimeSpan(6, 0, 0) - new TimeSpan(DateTime.UtcNow.Ticks - ZalvanoPlayerData.instance.LastAdsRewardTime);
+            TimeSpan ts = new TimeSpan(AdsManager.ADS_COOLDOWN_HOUR, 0, 0) - new TimeSpan(DateTime.UtcNow.Ticks - ZalvanoPlayerData.instance.LastAdsRewardTime);
 
             if (ts.Ticks > 0)
             {
