@@ -298,7 +298,7 @@ public class RankingTopUI : ZalvanoUIBase
             int hour = (int)(diff / 3600);
             int min = (int)(diff / 60 - hour * 60);
             int sec = (int)(diff % 60);
-            return string.Format("{0:00}:{1:00}:{2:00}", (int)hour >= 24 ? (int)hour - 24 : (int)hour, (int)min, (int)sec);
+            return string.Format("{0:00}:{1:00}:{2:00}", hour >= 24 ? hour - 24 : hour, min, sec);
         }
         else
         {
@@ -459,7 +459,7 @@ public class RankingTopUI : ZalvanoUIBase
                                 }
                             }
 
-                            var tempTopUnit = Instantiate(unit) as RankingTopUnit;
+                            var tempTopUnit = Instantiate(unit);
                             tempTopUnit.transform.SetParent(topUnitParent, false);
                             tempTopUnit.gameObject.SetActive(true);
                             tempTopUnit.Setup(i + 1, groupList[i], PATH_FLAG_TITLE + data.icon);
@@ -514,7 +514,7 @@ public class RankingTopUI : ZalvanoUIBase
                     {
                         PlatinumTrialData[] trialDataArray = platinumTrialDataList.FindAll(x => x.trialGroupId == i).ToArray();
 
-                        var tempProgressUnit = Instantiate(progressUnit) as RankingProgressUnit;
+                        var tempProgressUnit = Instantiate(progressUnit);
                         tempProgressUnit.transform.SetParent(progressUnitParent, false);
                         tempProgressUnit.gameObject.SetActive(true);
                         tempProgressUnit.Setup(trialDataArray, ZalvanoPlayerData.instance.RankingScores[i - 1], trialColors[i - 1], RankingChallengeCallback);
