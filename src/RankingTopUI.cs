@@ -622,11 +622,11 @@ public class RankingTopUI : ZalvanoUIBase
             ResourceManager.instance.Load(path + data.icon,
             (obj) =>
             {
-                GameObject obj1 = Instantiate(obj) as GameObject;
-                obj1.transform.SetParent(_transform, false);
+                GameObject icon = Instantiate(obj) as GameObject;
+                icon.transform.SetParent(_transform, false);
                 if (needResize)
                 {
-                    obj1.transform.localScale = new Vector2(0.7f, 0.7f);
+                    icon.transform.localScale = new Vector2(0.7f, 0.7f);
                 }
             });
         }
