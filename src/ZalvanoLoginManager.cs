@@ -88,8 +88,8 @@ public partial class ZalvanoLoginManager : MonoBehaviour
         }
     }
 
-    private MovementEffects.CoroutineHandle coroutineStartWaitTimeout_1;
-    private MovementEffects.CoroutineHandle coroutineStartWaitTimeout_2;
+    private MovementEffects.CoroutineHandle coroutineStartWaitLoginTimeout;
+    private MovementEffects.CoroutineHandle coroutineStartWaitSaveTimeout;
     private Action<bool, string, ReturnCode> onLoginResultCallback = null;
     private Action<bool, string> onSaveResultCallback = null;
 
@@ -137,7 +137,7 @@ public partial class ZalvanoLoginManager : MonoBehaviour
         IsLogined = false;
         currentGoogleToken = null;
         onLoginResultCallback = result;
-        coroutineStartWaitTimeout_1 = Timing.RunCoroutine(StartWaitTimeout_1());
+        coroutineStartWaitLoginTimeout = Timing.RunCoroutine(StartWaitLoginTimeout());
         InitGoogleSignIn();
         GoogleSignIn.DefaultInstance.SignIn().ContinueWith(OnGoogleAuthenticationFinished, TaskScheduler.FromCurrentSynchronizationContext());
     }
@@ -155,13 +155,13 @@ public partial class ZalvanoLoginManager : MonoBehaviour
         }
     }
 
-    private IEnumerator<float> StartWaitTimeout_1()
+    private IEnumerator<float> StartWaitLoginTimeout()
     {
         yield return Timing.WaitForSeconds(30.0f);
         OnLoginResult(false, "Timeout", ReturnCode.Timeout);
     }
 
-    private IEnumerator<float> StartWaitTimeout_2()
+    private IEnumerator<float> StartWaitSaveTimeout()
     {
         yield return Timing.WaitForSeconds(30.0f);
         OnSaveResult(false, "Timeout");
@@ -313,7 +313,7 @@ public partial class ZalvanoLoginManager : MonoBehaviour
     public void SaveData(string jsonData, Action<bool, string> result = null)
     {
         onSaveResultCallback = result;
-        coroutineStartWaitTimeout_2 = Timing.RunCoroutine(StartWaitTimeout_2());
+        coroutineStartWaitSaveTimeout = Timing.RunCoroutine(StartWaitSaveTimeout());
         userDatabaseRef.SetRawJsonValueAsync(jsonData).ContinueWith(task =>
         {
             if (task.IsCompleted && !task.IsFaulted && !task.IsCanceled)
@@ -379,7 +379,7 @@ public partial class ZalvanoLoginManager : MonoBehaviour
 
     private void OnLoginResult(bool isSuccess, string msg, ReturnCode returnCode)
     {
-        Timing.KillCoroutines(coroutineStartWaitTimeout_1);
+        Timing.KillCoroutines(coroutineStartWaitLoginTimeout);
         if (isSuccess)
         {
             Debug.Log(msg);
@@ -402,7 +402,7 @@ public partial class ZalvanoLoginManager : MonoBehaviour
 
     private void OnSaveResult(bool isSuccess, string msg)
     {
-        Timing.KillCoroutines(coroutineStartWaitTimeout_2);
+        Timing.KillCoroutines(coroutineStartWaitSaveTimeout);
 
         if (!ZalvanoUtility.IsNullOrDestroyed(onSaveResultCallback))
         {
