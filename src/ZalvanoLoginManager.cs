@@ -540,7 +540,7 @@ public partial class ZalvanoLoginManager : MonoBehaviour
                     if (dependencyStatus == DependencyStatus.Available)
                     {
                         InitializeFirebaseAuth();
-                        LoginFirebaseWithGoogle_1();
+                        LoginFirebaseWithGoogleCredential();
                     }
                     else
                     {
@@ -560,7 +560,7 @@ public partial class ZalvanoLoginManager : MonoBehaviour
         {
             //依賴完整，則初始化Firebase Auth
             InitializeFirebaseAuth();
-            LoginFirebaseWithGoogle_1();
+            LoginFirebaseWithGoogleCredential();
         }
     }
 
@@ -658,7 +658,7 @@ public partial class ZalvanoLoginManager : MonoBehaviour
                     "\nUser ID: " + userInfo.UserId);
     }
 
-    private void LoginFirebaseWithGoogle_1()
+    private void LoginFirebaseWithGoogleCredential()
     {
         Credential credential = GoogleAuthProvider.GetCredential(currentGoogleToken, null);
 
