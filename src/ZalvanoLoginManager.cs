@@ -229,8 +229,7 @@ public partial class ZalvanoLoginManager : MonoBehaviour
     {
         string url = API_UPDATE_USER_INFO;
         using UnityWebRequest www = new UnityWebRequest(url, "POST");
-        RankingUserData dataChangeRequest = p_RankingUserData;
-        string json = UnityEngine.JsonUtility.ToJson(dataChangeRequest);
+        string json = UnityEngine.JsonUtility.ToJson(p_RankingUserData);
         byte[] jsonRaw = System.Text.Encoding.UTF8.GetBytes(json);
         Debug.Log(json.ToString());
         www.uploadHandler = new UploadHandlerRaw(jsonRaw);
