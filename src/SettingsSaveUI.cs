@@ -85,12 +85,12 @@ public class SettingsSaveUI : ZalvanoUIBase
         // Zero ticks is the default DateTime and is read as "no save recorded".
         if (lastSaveTime.Ticks == 0L)
         {
-            textLastSaveTime.text = LocalizationManager.instance.GetString("SETTINGSUI_NO_SAVE", false);
+            textLastSaveTime.text = LocalizationManager.instance.GetString(SETTINGSUI_NO_SAVE, false);
         }
         else
         {
             // The time is shown in the device's local time zone.
-            textLastSaveTime.text = LocalizationManager.instance.GetString("SETTINGSUI_LAST_SAVE", true) + lastSaveTime.ToLocalTime();
+            textLastSaveTime.text = LocalizationManager.instance.GetString(SETTINGSUI_LAST_SAVE, true) + lastSaveTime.ToLocalTime();
         }
     }
 
@@ -100,7 +100,7 @@ public class SettingsSaveUI : ZalvanoUIBase
         {
             UIManager.instance.OpenUI<CommonInfoUI>(path: "UI/ui_commonInfo", onComplete: delegate (CommonInfoUI ui)
             {
-                ui.Setup(LocalizationManager.instance.GetString("SETTINGSUI_SAVE_CONFIRM_TITLE", false), LocalizationManager.instance.GetString("SETTINGSUI_SAVE_CONFIRM", false), delegate
+                ui.Setup(LocalizationManager.instance.GetString(SETTINGSUI_SAVE_CONFIRM_TITLE, false), LocalizationManager.instance.GetString(SETTINGSUI_SAVE_CONFIRM, false), delegate
                 {
                     // This only catches a device with no network at all. Other failures come back
                     // through OnSaveResult.
@@ -139,7 +139,7 @@ public class SettingsSaveUI : ZalvanoUIBase
         {
             UIManager.instance.OpenUI<CommonInfoUI>(path: "UI/ui_commonInfo", onComplete: delegate (CommonInfoUI ui)
             {
-                ui.Setup(LocalizationManager.instance.GetString("SETTINGSUI_LOAD_CONFIRM_TITLE", false), LocalizationManager.instance.GetString("SETTINGSUI_LOAD_CONFIRM", true), delegate
+                ui.Setup(LocalizationManager.instance.GetString(SETTINGSUI_LOAD_CONFIRM_TITLE, false), LocalizationManager.instance.GetString(SETTINGSUI_LOAD_CONFIRM, true), delegate
                 {
                     if (Application.internetReachability == NetworkReachability.NotReachable)
                     {
