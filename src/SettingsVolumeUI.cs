@@ -12,8 +12,8 @@ public class SettingsVolumeUI : ZalvanoUIBase {
     private float currentSoundVolume;
 
     void Start () {
-        currentBgmVolume = UnityEngine.PlayerPrefs.GetFloat("zalvano_settings_volume_bgm", 1f);
-        currentSoundVolume = UnityEngine.PlayerPrefs.GetFloat("zalvano_settings_volume_sound", 0.5f);
+        currentBgmVolume = UnityEngine.PlayerPrefs.GetFloat(SettingsUI.KEY_SETTINGS_VOLUME_BGM, 1f);
+        currentSoundVolume = UnityEngine.PlayerPrefs.GetFloat(SettingsUI.KEY_SETTINGS_VOLUME_SOUND, 0.5f);
         sliderBgmVolume.value = currentBgmVolume;
         textBgmVolume.text = string.Format("{0}{1}", LocalizationManager.instance.GetString(SETTINGSUI_SOUND_VOLUME_BGM), (int)(currentBgmVolume * 100f) + " % ");
         sliderSoundVolume.value = currentSoundVolume;
@@ -22,8 +22,8 @@ public class SettingsVolumeUI : ZalvanoUIBase {
 
     protected override void OnDestroy() {
         base.OnDestroy();
-        UnityEngine.PlayerPrefs.SetFloat("zalvano_settings_volume_bgm", currentBgmVolume);
-        UnityEngine.PlayerPrefs.SetFloat("zalvano_settings_volume_sound", currentSoundVolume);
+        UnityEngine.PlayerPrefs.SetFloat(SettingsUI.KEY_SETTINGS_VOLUME_BGM, currentBgmVolume);
+        UnityEngine.PlayerPrefs.SetFloat(SettingsUI.KEY_SETTINGS_VOLUME_SOUND, currentSoundVolume);
     }
 
     public void OnSliderChangeBgmVolume() {
