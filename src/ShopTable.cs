@@ -51,7 +51,7 @@ public class ShopTable : TableBase{
             data.banner = objData[FIELD_BANNER];
             data.productType = (ProductType)Enum.Parse(typeof(ProductType), objData[FIELD_PRODUCTTYPE]);
             data.sp = int.Parse(objData[FIELD_SP]);
-			data.violet = int.Parse(objData[ID_VIOLET]);
+			data.violet = int.Parse(objData[FIELD_VIOLET]);
             data.item_0 = objData[FIELD_ITEM_0];
             data.partner_0 = objData[FIELD_PARTNER_0];
             data.weapon_0 = objData[FIELD_WEAPON_0];
