@@ -124,8 +124,8 @@ public class ShopPackWindowUI : ZalvanoUIBase {
         List<PartnerData> tempPartnerDataList = TableManager.instance.GetLoadedTable<PartnerTable>("partner").GetPartberDataByRank(5);
 
         for (int i = 0; i < cardsPos.Length; i++) {
-            int id = UnityEngine.Random.Range(0, tempListChestData.Count);
-            ChestData tempChestData = tempListChestData[id];
+            int index = UnityEngine.Random.Range(0, tempListChestData.Count);
+            ChestData tempChestData = tempListChestData[index];
             PartnerData tempPartnerData = TableManager.instance.GetLoadedTable<PartnerTable>("partner").dicTableData[tempChestData.itemId];
             ItemData itemData = itemTable.dicTableData[tempChestData.itemId];
 
@@ -138,7 +138,7 @@ public class ShopPackWindowUI : ZalvanoUIBase {
                 icon.Setup(tempPartnerData, null, false);
                 icon.transform.SetParent(parent, false);
             }, null);
-            tempListChestData.RemoveAt(id);
+            tempListChestData.RemoveAt(index);
         }
         yield return Timing.WaitForOneFrame;
     }
