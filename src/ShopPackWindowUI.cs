@@ -438,8 +438,7 @@ public class ShopPackWindowUI : ZalvanoUIBase {
         if (idx != -1) {
             fullInfoDesc.supportRichText = true;
             fullInfoName.text = infoNames[idx];
-            var temp = infoDescs[idx];
-            fullInfoDesc.text = temp.Replace("\\n", "\n");
+            fullInfoDesc.text = infoDescs[idx].Replace("\\n", "\n");
 
             fullInfoBg.sizeDelta = new Vector2(DESC_WIDTH, DESC_HEIGHT + DESC_HEIGHT_ADD * GetTextHeight(fullInfoDesc));
 
