@@ -52,21 +52,21 @@ public class SettingsSaveUI : ZalvanoUIBase
         UIManager.instance.OpenUI<CommonInfoUI>(path: "UI/ui_commonInfo", onComplete: delegate (CommonInfoUI ui)
         {
             UnityEngine.Debug.LogError(msg);
-            string msg2;
+            string msgFormat;
             if (isSuccess)
             {
-                msg2 = LocalizationManager.instance.GetString("SETTINGSUI_ALREADY_LOGIN", false);
+                msgFormat = LocalizationManager.instance.GetString("SETTINGSUI_ALREADY_LOGIN", false);
             }
             else if (returnCode == ZalvanoLoginManager.ReturnCode.User_Cancel)
             {
-                msg2 = LocalizationManager.instance.GetString("SETTINGSUI_USER_CANCEL", false);
+                msgFormat = LocalizationManager.instance.GetString("SETTINGSUI_USER_CANCEL", false);
             }
             else
             {
-                msg2 = LocalizationManager.instance.GetString("SETTINGSUI_LOGIN_FAILDED", true);
+                msgFormat = LocalizationManager.instance.GetString("SETTINGSUI_LOGIN_FAILDED", true);
             }
             // The localized text receives the numeric return code as argument {0}.
-            ui.Setup(string.Format(msg2, (int)returnCode), null, null);
+            ui.Setup(string.Format(msgFormat, (int)returnCode), null, null);
         });
         if (interConectUI != null)
         {

@@ -221,16 +221,16 @@ public class SettingsUI : ZalvanoUIBase
             UIManager.instance.OpenUI<CommonInfoUI>("UI/ui_commonInfo", delegate (CommonInfoUI ui) {
                 Debug.LogError(msg);
 
-                string tmp;
+                string msgFormat;
                 if (returnCode == ZalvanoLoginManager.ReturnCode.User_Cancel)
                 {
-                    tmp = LocalizationManager.instance.GetString("SETTINGSUI_USER_CANCEL");
+                    msgFormat = LocalizationManager.instance.GetString("SETTINGSUI_USER_CANCEL");
                 }
                 else
                 {
-                    tmp = LocalizationManager.instance.GetString("SETTINGSUI_LOGIN_FAILDED", true);
+                    msgFormat = LocalizationManager.instance.GetString("SETTINGSUI_LOGIN_FAILDED", true);
                 }
-                ui.Setup(string.Format(tmp, (int)returnCode), null, null, null);
+                ui.Setup(string.Format(msgFormat, (int)returnCode), null, null, null);
 
                 OnRewardFinish(false, 0, false);
             });
