@@ -361,13 +361,13 @@ public class SettingsUI : ZalvanoUIBase
     {
         SoundManager.instance.PlaySound(SOUNDFX_BTN_SOUND_CLICK);
 
-        int tmp = 0;
+        int enableValue = 0;
         if (enable)
         {
-            tmp = 1;
+            enableValue = 1;
         }
 
-        PlayerPrefs.SetInt(KEY_SETTINGS_MOONMOON, tmp);
+        PlayerPrefs.SetInt(KEY_SETTINGS_MOONMOON, enableValue);
         EventManager.instance.SendEvent(EventManager.EventID.SettingsEnableMoonMoon, new object[] { enable, false });
     }
 
@@ -375,26 +375,26 @@ public class SettingsUI : ZalvanoUIBase
     {
         SoundManager.instance.PlaySound(SOUNDFX_BTN_SOUND_CLICK);
 
-        int tmp = 0;
+        int enableValue = 0;
         if (enable)
         {
-            tmp = 1;
+            enableValue = 1;
         }
 
-        PlayerPrefs.SetInt(KEY_SETTINGS_NOTIFICATION, tmp);
+        PlayerPrefs.SetInt(KEY_SETTINGS_NOTIFICATION, enableValue);
     }
 
     public void OnClickItem_6(SettingsToggleSlider toggleSilder, bool enable)
     {
         SoundManager.instance.PlaySound(SOUNDFX_BTN_SOUND_CLICK);
 
-        int tmp = 0;
+        int enableValue = 0;
         if (enable)
         {
-            tmp = 1;
+            enableValue = 1;
         }
 
-        PlayerPrefs.SetInt(KEY_SETTINGS_GESTURE, tmp);
+        PlayerPrefs.SetInt(KEY_SETTINGS_GESTURE, enableValue);
         EventManager.instance.SendEvent(EventManager.EventID.SettingsGesture, new object[] { enable } );
     }
 
