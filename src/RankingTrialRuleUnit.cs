@@ -21,8 +21,6 @@ public class RankingTrialRuleUnit : MonoBehaviour
 
         textTreasureName.text = LocalizationManager.instance.GetString(trialRewardData.name, false);
 
-        string type = string.Empty;
-
         ResourceManager.instance.Load(PATH_TREASURE_TITLE + trialRewardData.icon, (obj) =>
         {
             if (obj != null)
