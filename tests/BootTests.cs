@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 3, jobs 1 and 2: the boot scene, and localization.
+// The boot scene, and localization.
 public class BootTests : GameTestBase {
     private const string BOOT_SCENE = "Bootup";
     private const string KEY_AUTO_LOGIN = "zalvano_enable_auto_login";

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 9: skills, trade, rewards, dismantling, offline reward, retire, descriptions.
+// Skills, trade, rewards, dismantling, offline reward, retire, descriptions.
 public class CharacterTests : GameTestBase {
     // rows of the tables (see src/StreamingAssets)
     private const int WEAPON_TRADE = 2;      // fire, 3 stars, dismantles into drop groups 4 and 5

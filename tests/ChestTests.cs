@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 5: the gacha chest and its rates.
+// The gacha chest and its rates.
 public class ChestTests : GameTestBase {
     const int KEY_ITEM = 200;
 
@@ -46,7 +46,7 @@ public class ChestTests : GameTestBase {
         Seconds(0.3f);
     }
 
-    // Job 1: a draw pays, grants and shows the reward
+    // a draw pays, grants and shows the reward
     [Fact]
     public void Draw_GrantsRowOfGroupAndShowsIt() {
         Player.Violet = 1000;
@@ -130,7 +130,7 @@ public class ChestTests : GameTestBase {
         Assert.False(ui.gharaAgainBtn.interactable);
     }
 
-    // Job 2: three taps level the chest up to the drawn rank, then it dies
+    // three taps level the chest up to the drawn rank, then it dies
     [Fact]
     public void Hits_LevelUpToDrawnRankThenShowResult() {
         Player.Violet = 1000;
@@ -199,7 +199,7 @@ public class ChestTests : GameTestBase {
         Assert.Equal(3, MasterAudio.PlayedSounds.Count(x => x.Key == "Chest_star"));
     }
 
-    // Job 3: again draws after the hide animation, or closes when violet is short
+    // again draws after the hide animation, or closes when violet is short
     [Fact]
     public void Again_DrawsAgainOrClosesWhenVioletShort() {
         Player.Violet = 2 * Cost + 10;
@@ -235,7 +235,6 @@ public class ChestTests : GameTestBase {
         Assert.Equal(2, Player.GetChestConutByGroup(1));
     }
 
-    // Job 4: closing
     [Fact]
     public void Close_PausesBattleCallsBackAndStartsRatingAfterTutorial() {
         List<object[]> pause = new List<object[]>();
@@ -264,7 +263,7 @@ public class ChestTests : GameTestBase {
             .Select(x => x.textTitle.text + "|" + x.textItemName.text + "|" + x.textPercent.text).ToList();
     }
 
-    // Job 5: the rates screen; group 1 weighs 1050 in all (rank 3: 28.57% shows 29)
+    // the rates screen; group 1 weighs 1050 in all (rank 3: 28.57% shows 29)
     [Fact]
     public void Rates_ListsRankSharesRecordProtectListAndItemRates() {
         Player.UpdateChestConutByGroup(1, 4, false);

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 10: battle effects and helper components.
+// Battle effects and helper components.
 public class EffectsTests : GameTestBase {
     static void Call(object target, string method, params object[] args) {
         target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(target, args);

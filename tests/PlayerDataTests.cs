@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Issue 3, job 4: the player's saved state and a character's equipment.
+// The player's saved state and a character's equipment.
 public class PlayerDataTests : GameTestBase {
     private const string KEY_PLAYER_DATA = "zalvano_player_data";
     private const int WEAPON_ID = 101;

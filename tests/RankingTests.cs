@@ -116,7 +116,7 @@ public class RankingTests : GameTestBase {
     }
     #endregion
 
-    // job 1: first rule, name, flag, day check, registration, then the tabs (the ranking is fetched only for its tab); closing is refused until then
+    // first rule, name, flag, day check, registration, then the tabs (the ranking is fetched only for its tab); closing is refused until then
     [Fact]
     public void Entry_AsksRuleNameAndFlag_RegistersUser_ThenAllowsClosing() {
         ZalvanoPlayerData.instance.RankingScores[2] = 70;
@@ -160,7 +160,7 @@ public class RankingTests : GameTestBase {
         Assert.NotEqual(string.Empty, PlayerPrefs.GetString(KEY_TIME_OF_GET, string.Empty));
     }
 
-    // job 2: one unit per user in the server's order, with its flag (flag 0 for a missing or unknown one) and trophy
+    // one unit per user in the server's order, with its flag (flag 0 for a missing or unknown one) and trophy
     [Fact]
     public void RankingTab_ListsUsersByScoreWithFlagsTrophiesAndOwnRank() {
         PostUser("a", "Alice", "1", 300, 40);
@@ -273,7 +273,7 @@ public class RankingTests : GameTestBase {
         }
     }
 
-    // job 3: the treasure of the score, its rewards, the five trial groups; opening it grants the rewards once a day
+    // the treasure of the score, its rewards, the five trial groups; opening it grants the rewards once a day
     [Fact]
     public void ProgressTab_OpenTreasure_GrantsRewardsOncePerDay() {
         ZalvanoPlayerData.instance.RankingScores = new[] { 1200, 800, 0, 0, 0 };
@@ -327,7 +327,7 @@ public class RankingTests : GameTestBase {
         }
     }
 
-    // job 4: on a new day the scores reset, the treasure closes, and yesterday's rank reward is granted once;
+    // on a new day the scores reset, the treasure closes, and yesterday's rank reward is granted once;
     // the states run day check, registration, today's ranking, yesterday's ranking
     [Fact]
     public void NewDay_ResetsTrial_GrantsYesterdaysRankReward() {
@@ -360,7 +360,7 @@ public class RankingTests : GameTestBase {
         Assert.Contains("\"Alice\"", EngineHost.Log[rankings[1]]);
     }
 
-    // job 5: the rank rewards and the trial rewards
+    // the rank rewards and the trial rewards
     [Fact]
     public void Rules_ListRankRewardsAndTrialRewards() {
         RankingRuleUI rule = Open<RankingRuleUI>("UI/ui_rankingRule", (ui) => ui.Setup());
@@ -383,7 +383,7 @@ public class RankingTests : GameTestBase {
         Assert.Equal(new[] { "x 300", "x 2", "x 5000" }, top.textRewardCount.Select(x => x.text));
     }
 
-    // job 6: a challenge starts the trial in its area; its quest clear opens the score, which keeps the new best
+    // a challenge starts the trial in its area; its quest clear opens the score, which keeps the new best
     [Fact]
     public void Trial_ChallengeThenQuestClear_ScoresKeepsBestAndCompletesClear() {
         ZalvanoPlayerData.instance.LastAreaID = 5;

@@ -6,7 +6,7 @@ using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
 
-// Issue 6: settings, cloud save, sign-in, rewarded ads and language.
+// Settings, cloud save, sign-in, rewarded ads and language.
 public class SettingsTests : GameTestBase {
     const string PATH_SETTINGS = "UI/ui_settings";
 

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-// Issue 4: the shop, its purchases and the gacha entry.
+// The shop, its purchases and the gacha entry.
 public class ShopTests : GameTestBase {
     static readonly string MOONMOON = ShopTable.PREFIX_SHOPID + ".moonmoonbundle_2";
     static readonly string FAIRY = ShopTable.PREFIX_SHOPID + ".fairymajicatbundle";
@@ -58,7 +58,7 @@ public class ShopTests : GameTestBase {
         return JObject.Parse(PlayerPrefs.GetString("zalvano_player_data"));
     }
 
-    // Job 1: each row by order sets up the item at its index
+    // each row by order sets up the item at its index
     [Fact]
     public void ShopList_SetsUpEachRowAtItsIndex() {
         ShopUI shop = OpenShop();
@@ -115,7 +115,7 @@ public class ShopTests : GameTestBase {
         Assert.Same(gacha.transform, gacha.transform.parent.GetChild(0));
     }
 
-    // Job 2: the violet layout lists the store's violet products
+    // the violet layout lists the store's violet products
     [Fact]
     public void VioletShop_ListsProductsWithFirstPurchaseTexts() {
         ShopVioletData bought = Violets.Values.First(x => !x.skipAds);
@@ -153,7 +153,7 @@ public class ShopTests : GameTestBase {
         Assert.False((bool)window.Last()[0]);
     }
 
-    // Job 3: a paid violet purchase (the store set to paid by the test)
+    // a paid violet purchase (the store set to paid by the test)
     [Fact]
     public void VioletPurchase_Paid_GrantsDoubleVioletAndThanks() {
         ShopUI shop = OpenShop();
@@ -234,7 +234,7 @@ public class ShopTests : GameTestBase {
         Assert.False(Player.IsFirstPurchase);
     }
 
-    // Job 4: the bundle window and its paid purchase
+    // the bundle window and its paid purchase
     [Fact]
     public void PackWindow_ShowsBundle_PaidPurchaseGrantsIt() {
         Player.GetCurrentCharacterData().Level = 40;
@@ -270,7 +270,7 @@ public class ShopTests : GameTestBase {
         Assert.False(shop.listShopItemUI[Row(MODEA)].gameObject.activeSelf);
     }
 
-    // Job 5: the gacha banners open the gacha layout, buy and rates
+    // the gacha banners open the gacha layout, buy and rates
     [Fact]
     public void GachaEntry_OpensChestOrMessage() {
         ShopUI shop = OpenShop();
@@ -354,7 +354,7 @@ public class ShopTests : GameTestBase {
         Assert.True(UIManager.instance.StopUseBackBtn);
     }
 
-    // Job 6: restore grants what the store restored
+    // restore grants what the store restored
     [Fact]
     public void Restore_GrantsRestoredBundles() {
         ShopData modea = Shop.GetShopData(MODEA);

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 8: story review, dialog, story menu, map select, Field of God, home settings, staff roll.
+// Story review, dialog, story menu, map select, Field of God, home settings, staff roll.
 public class StoryTests : GameTestBase {
 
     private static DialogManager2 PlayingDialog() {

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 3 job 3: the first commit's table queries answer from the rows in StreamingAssets.
+// The first commit's table queries answer from the rows in StreamingAssets.
 public class TableTests : GameTestBase {
 
     public TableTests() {
