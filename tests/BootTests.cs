@@ -81,8 +81,8 @@ public class BootTests : GameTestBase {
         Assert.Equal("HomeTop", ActiveScene());
         Assert.Equal(isReset ? AREA_LAST_STORY : areaId, player.CurrentAreaID);
         Assert.Equal(isReset ? 0 : 3, player.LastAreaProgress);
-        Assert.Equal(isReset ? -1 : 1, player.SelectRealmIdx);
-        Assert.Equal(isReset ? -1 : 2, player.SelectGodRealmIdx);
+        Assert.Equal(isReset ? ZalvanoPlayerData.SELECT_NONE : 1, player.SelectRealmIdx);
+        Assert.Equal(isReset ? ZalvanoPlayerData.SELECT_NONE : 2, player.SelectGodRealmIdx);
     }
 
     [Fact]

@@ -392,7 +392,7 @@ public class RankingTests : GameTestBase {
         top.progressUnitParent.GetChild(0).GetComponent<RankingProgressUnit>().OnClickChallengeBtn(1);
         Assert.True(RankingManager.instance.isActive);
         Assert.Equal(302, ZalvanoPlayerData.instance.CurrentAreaID);
-        Assert.Equal(-1, ZalvanoPlayerData.instance.SelectRealmIdx);
+        Assert.Equal(ZalvanoPlayerData.SELECT_NONE, ZalvanoPlayerData.instance.SelectRealmIdx);
         Until(() => SceneManager.instance.CurrentSceneName == "Battle" && top == null);
 
         QuestClearUI questClear = null;

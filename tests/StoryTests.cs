@@ -209,7 +209,7 @@ public class StoryTests : GameTestBase {
         Frames(() => SceneManager.instance.CurrentSceneName == "Battle");
         Assert.Empty(Screens<CommonInfoUI>());
         Assert.Equal(second.areaid, ZalvanoPlayerData.instance.CurrentAreaID);
-        Assert.Equal(-1, ZalvanoPlayerData.instance.SelectRealmIdx);
+        Assert.Equal(ZalvanoPlayerData.SELECT_NONE, ZalvanoPlayerData.instance.SelectRealmIdx);
         Assert.Equal(4, ZalvanoPlayerData.instance.LastAreaProgress);
     }
 
