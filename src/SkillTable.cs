@@ -132,7 +132,7 @@ public class SkillTable : TableBase{
     public void UpdateSkillUnlock()
     {
         ZalvanoCharacterData currentCharacterData = ZalvanoPlayerData.instance.GetCurrentCharacterData();
-		for (int i=0; i<4; i++) {
+		for (int i=0; i<ZalvanoCharacterData.MAX_SKILL_SOLT; i++) {
             SkillData skillData = GetUnlockSkillData(ZalvanoPlayerData.instance.CurrentCharacterID, i);
             if (skillData.unlocklv <= currentCharacterData.Level && currentCharacterData.CurrentSkillRuneList[i] == 0)
             {

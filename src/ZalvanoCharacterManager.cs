@@ -77,7 +77,7 @@ public class ZalvanoCharacterData
     public ZalvanoEquipData GetEquipData(int index)
     {
 
-        if (index >= 0 && index < 5)
+        if (index >= 0 && index < MAX_EQUIP_SOLT)
         {
             return GetEquipDataList()[index];
         }
