@@ -73,14 +73,14 @@ public class AreaTable : TableBase
         {
             return true;
         }
-        AreaData data_0 = null;
-        dicTableData.TryGetValue(areaid, out data_0);
-        AreaData data_1 = null;
-        dicTableData.TryGetValue(areaid - 1, out data_1);
+        AreaData areaData = null;
+        dicTableData.TryGetValue(areaid, out areaData);
+        AreaData prevAreaData = null;
+        dicTableData.TryGetValue(areaid - 1, out prevAreaData);
 
-        if (data_0 != null &&
-            data_1 != null &&
-            data_0.mapid != data_1.mapid)
+        if (areaData != null &&
+            prevAreaData != null &&
+            areaData.mapid != prevAreaData.mapid)
         {
             return true;
         }
