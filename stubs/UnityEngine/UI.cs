@@ -334,8 +334,7 @@ namespace UnityEngine.UI
             get => m_Value;
             set
             {
-                float v = Mathf.Clamp(value, m_MinValue, m_MaxValue);
-                m_Value = v;
+                m_Value = Mathf.Clamp(value, m_MinValue, m_MaxValue);
             }
         }
     }
