@@ -37,7 +37,7 @@ namespace UnityEngine
             Lifecycle.RunDestroys();
         });
 
-        /// <summary>Runs the action on the frame thread's task scheduler (TaskScheduler.Current is FrameScheduler inside it),
+        /// <summary>Runs the action on the frame thread's task scheduler (TaskScheduler.Current is FrameTaskScheduler inside it),
         /// with the main thread's synchronization context, which posts to the next frame.</summary>
         public static void Call(Action action)
         {
