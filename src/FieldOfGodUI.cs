@@ -203,12 +203,12 @@ public class FieldOfGodUI : ZalvanoUIBase
         int lackBp = ZalvanoPlayerData.instance.BP_MAX - ZalvanoPlayerData.instance.BP;
         if (ZalvanoPlayerData.GetUnixTimeNow > ZalvanoPlayerData.instance.BpRecoverTime)
         {
-            ZalvanoPlayerData.instance.BpRecoverTime = ZalvanoPlayerData.ToUnixTime(System.DateTime.UtcNow.AddSeconds((double)(lackBp * ZalvanoDefineScriptableObject.instance.bpRecoverTime)));
+            ZalvanoPlayerData.instance.BpRecoverTime = ZalvanoPlayerData.ToUnixTime(System.DateTime.UtcNow.AddSeconds(lackBp * ZalvanoDefineScriptableObject.instance.bpRecoverTime));
         }
         else
         {
             long remainTime = (ZalvanoPlayerData.instance.BpRecoverTime - ZalvanoPlayerData.GetUnixTimeNow) % ZalvanoDefineScriptableObject.instance.bpRecoverTime;
-            ZalvanoPlayerData.instance.BpRecoverTime = ZalvanoPlayerData.ToUnixTime(System.DateTime.UtcNow.AddSeconds((double)((lackBp - 1) * ZalvanoDefineScriptableObject.instance.bpRecoverTime + remainTime)));
+            ZalvanoPlayerData.instance.BpRecoverTime = ZalvanoPlayerData.ToUnixTime(System.DateTime.UtcNow.AddSeconds((lackBp - 1) * ZalvanoDefineScriptableObject.instance.bpRecoverTime + remainTime));
         }
 
         // The clamp runs after the recovery time was computed from the unclamped BP.
