@@ -45,8 +45,7 @@ public class OfflineRewardUI : ZalvanoUIBase {
         float atk = 0;
 
         for (int i = 0; i < ZalvanoPlayerData.instance.ListPartnerData.Count; i++) {
-            var playerPartnerData = ZalvanoPlayerData.instance.ListPartnerData[i];
-            ZalvanoPartnerData zalvanoPartner = playerPartnerData;
+            ZalvanoPartnerData zalvanoPartner = ZalvanoPlayerData.instance.ListPartnerData[i];
 
             PartnerData partnerData = partnerDic[zalvanoPartner.id];
 
