@@ -22,10 +22,10 @@ public class OfflineRewardUI : ZalvanoUIBase {
         int partnerTotalAtk = this.GetPartnerTotalAtk();
 
         OfflineRewardTable table = TableManager.instance.GetLoadedTable<OfflineRewardTable>("offline_reward");
-        OfflineRewardData dataById = table.GetOfflineRewardDataByPartnerTotalAtk(partnerTotalAtk);
+        OfflineRewardData rewardData = table.GetOfflineRewardDataByPartnerTotalAtk(partnerTotalAtk);
         int level = 0;
-        if (dataById != null) {
-            level = dataById.offlineSpLv;
+        if (rewardData != null) {
+            level = rewardData.offlineSpLv;
         }
 
         string format = LocalizationManager.instance.GetString("OFFLINEREWARDUI_PARTNER_TOTAL_ATK");
