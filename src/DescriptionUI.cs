@@ -57,16 +57,13 @@ public class DescriptionUI : ZalvanoUIBase {
     }
 
     private int GetTextHeight(Text p_text) {
-        Text _text = p_text;
-        Font _testFont = _text.font;
-        _testFont.RequestCharactersInTexture(_text.text, _testFont.fontSize, FontStyle.Normal);
+        Font _testFont = p_text.font;
+        _testFont.RequestCharactersInTexture(p_text.text, _testFont.fontSize, FontStyle.Normal);
         float width = 0f;
-        string text = _text.text;
+        string text = p_text.text;
 
         CharacterInfo _characterInfo;
-        char aChar;
-        foreach (var item in text) {
-            aChar = item;
+        foreach (char aChar in text) {
             _testFont.GetCharacterInfo(aChar, out _characterInfo, _testFont.fontSize);
             width += _characterInfo.advance;
         }
