@@ -10,31 +10,31 @@ public class TextGradient : BaseMeshEffect
 
     public override void ModifyMesh(VertexHelper vh)
     {
-        float height = -1;
-        float height2 = -1;
+        float bottomY = -1;
+        float topY = -1;
 
         for (int i = 0; i < vh.currentVertCount; i++)
         {
             UIVertex uiVertex = new UIVertex();
             vh.PopulateUIVertex(ref uiVertex, i);
 
-            if(height== -1)
+            if(bottomY== -1)
             {
-                height = uiVertex.position.y;
+                bottomY = uiVertex.position.y;
             }
 
-            if (height2 == -1)
+            if (topY == -1)
             {
-                height2 = uiVertex.position.y;
+                topY = uiVertex.position.y;
             }
 
-            if (uiVertex.position.y > height2)
+            if (uiVertex.position.y > topY)
             {
-                height2 = uiVertex.position.y;
+                topY = uiVertex.position.y;
             }
-            else if (uiVertex.position.y < height)
+            else if (uiVertex.position.y < bottomY)
             {
-                height = uiVertex.position.y;
+                bottomY = uiVertex.position.y;
             }
         }
 
@@ -43,7 +43,7 @@ public class TextGradient : BaseMeshEffect
             UIVertex uiVertex = new UIVertex();
             vh.PopulateUIVertex(ref uiVertex, i);
 
-            uiVertex.color = Color32.Lerp(bottomColor, topColor, (uiVertex.position.y - height) / (height2 - height));
+            uiVertex.color = Color32.Lerp(bottomColor, topColor, (uiVertex.position.y - bottomY) / (topY - bottomY));
             vh.SetUIVertex(uiVertex, i);
         }
     }
