@@ -30,7 +30,7 @@ public class MainStoryUiUnit : MonoBehaviour
     [SerializeField] public Text textMapName;
     [SerializeField] public Text textLevel;
     [SerializeField] public Text textLocker;
-    [SerializeField] public GameObject[] objProgress = new GameObject[3];
+    [SerializeField] public GameObject[] objProgress = new GameObject[(int)ClearProgress.COUNT];
     [SerializeField] public GameObject[] objLock;
     [SerializeField] public GameObject[] objunLock;
     [SerializeField] public Image imgTop;
