@@ -135,15 +135,15 @@ public class MainStoryUiUnit : MonoBehaviour
             {
                 // Declared inside the loop, so each load callback captures its own item id.
                 // Entries of -1 are empty slots. Any other id must exist in the item table.
-                int itemIdx = mapData.itemids[i];
+                int itemId = mapData.itemids[i];
 
-                if (itemIdx != -1)
+                if (itemId != -1)
                 {
                     ResourceManager.instance.LoadGameObject<ItemIconUI>(UI_ITEMICON, (ItemIconUI icon) => 
                     {
                         icon.transform.SetParent(itemCardPos, false);
 
-                        ItemData tempData = itemTable[itemIdx];
+                        ItemData tempData = itemTable[itemId];
                         icon.Setup(tempData, -1, false, true);
                     });
                 }
