@@ -100,11 +100,11 @@ public class IndexSetUI : ZalvanoUIBase
 
             for (i = 0; i < tempIndexSetTableDataList.Count; i++)
             {
-                IndexSetUiUnit IndexSetUiUnit = Instantiate(unitChara);
-                IndexSetUiUnit.gameObject.SetActive(true);
-                IndexSetUiUnit.transform.SetParent(contentChara, false);
+                IndexSetUiUnit indexSetUiUnit = Instantiate(unitChara);
+                indexSetUiUnit.gameObject.SetActive(true);
+                indexSetUiUnit.transform.SetParent(contentChara, false);
 
-                units.Add(IndexSetUiUnit);
+                units.Add(indexSetUiUnit);
 
                 IndexSetData tempData = tempIndexSetTableDataList[i];
 
@@ -142,7 +142,7 @@ public class IndexSetUI : ZalvanoUIBase
                 }
 
                 // i is the unit's position in units, and OnClickUnitCB uses it to index the list.
-                IndexSetUiUnit.setup(tempData, 
+                indexSetUiUnit.setup(tempData, 
                                      isLock, 
                                      i, 
                                      (nowCharaId == tempData.id) ? true : false, 
@@ -156,11 +156,11 @@ public class IndexSetUI : ZalvanoUIBase
 
             for (i = 0; i < tempIndexSetTableDataList.Count; i++)
             {
-                IndexSetUiUnit IndexSetUiUnit = Instantiate(unitBg);
-                IndexSetUiUnit.gameObject.SetActive(true);
-                IndexSetUiUnit.transform.SetParent(contentBg, false);
+                IndexSetUiUnit indexSetUiUnit = Instantiate(unitBg);
+                indexSetUiUnit.gameObject.SetActive(true);
+                indexSetUiUnit.transform.SetParent(contentBg, false);
 
-                units.Add(IndexSetUiUnit);
+                units.Add(indexSetUiUnit);
 
                 IndexSetData tempData = tempIndexSetTableDataList[i];
 
@@ -187,7 +187,7 @@ public class IndexSetUI : ZalvanoUIBase
                     isLock = false;
                 }
 
-                IndexSetUiUnit.setup(tempData,
+                indexSetUiUnit.setup(tempData,
                                      isLock,
                                      i,
                                      (nowBgId == tempData.id) ? true : false,

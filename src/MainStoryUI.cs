@@ -68,12 +68,12 @@ public class MainStoryUI : ZalvanoUIBase
         // 設定地圖	
         for (i = 0; i < tempMapDataList.Count; i++)
         {
-            MainStoryUiUnit  MainStoryUiUnit = GameObject.Instantiate(unit);
-            MainStoryUiUnit.gameObject.name  = unit.name + i.ToString("00");
-            MainStoryUiUnit.gameObject.SetActive(true);
-            MainStoryUiUnit.transform.SetParent(content, false);
+            MainStoryUiUnit  mainStoryUiUnit = GameObject.Instantiate(unit);
+            mainStoryUiUnit.gameObject.name  = unit.name + i.ToString("00");
+            mainStoryUiUnit.gameObject.SetActive(true);
+            mainStoryUiUnit.transform.SetParent(content, false);
 
-            units.Add(MainStoryUiUnit);
+            units.Add(mainStoryUiUnit);
 
             // 取得對應資料
             MapData tempData = tempMapDataList[i];
@@ -108,7 +108,7 @@ public class MainStoryUI : ZalvanoUIBase
             }
 
             // 將UI Prefab初始化
-            MainStoryUiUnit.setup(tempData, reqMap, currentMapId, new MainStoryUiUnit.OnClickBannerCallback(OnClickBannerCb), inRealm);
+            mainStoryUiUnit.setup(tempData, reqMap, currentMapId, new MainStoryUiUnit.OnClickBannerCallback(OnClickBannerCb), inRealm);
         }
 
         // 區分未解鎖難度
