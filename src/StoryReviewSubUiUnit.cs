@@ -11,7 +11,7 @@ public class StoryReviewSubUiUnit : MonoBehaviour
 
     private int idx;
     private bool isLock;
-    private Color fontColorInteractable = new Color(149f/255, 208/255f, 1);
+    private Color fontColorLocked = new Color(149f/255, 208/255f, 1);
 
     public void Setup(int p_idx, string p_textTitle, bool p_isLock, OnClickUnitCallback p_cb)
     {
@@ -21,7 +21,7 @@ public class StoryReviewSubUiUnit : MonoBehaviour
 
         if(isLock)
         {
-            textTitle.color = fontColorInteractable;
+            textTitle.color = fontColorLocked;
             btn.interactable = !isLock;
         }
 
