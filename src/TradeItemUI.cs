@@ -21,7 +21,6 @@ public class TradeItemUI : MonoBehaviour
     private static Dictionary<int, ItemData> itemTable;
     private ExchangeData exchangeData;
     private TradeUI.UpdateTrandeItemCount updateTrandeItem;
-    private static CommonInfoUI.CommonUICallback bim;
 
     public void Setup(ExchangeData data, TradeUI.UpdateTrandeItemCount updateTrandeItem)
     {
