@@ -135,10 +135,9 @@ public class FieldOfGodUiUnit : MonoBehaviour
 
 		// Pips are only switched on, never off, which relies on a fresh unit.
 		if (!isLock){
-            int cost = godRealmData.bpCost;
-            for (i = 0; i < cost; i++)
+            for (i = 0; i < godRealmData.bpCost; i++)
             {
-                this.cost[i].SetActive(true);
+                cost[i].SetActive(true);
             }
         }
         else{
