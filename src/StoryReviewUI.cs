@@ -56,8 +56,7 @@ public class StoryReviewUI : ZalvanoUIBase
             tempUnit.transform.SetParent(content, false);
             units.Add(tempUnit);
             ChapterData tempChapterData = tempChapterTable[i];
-            List<SectionData> listSectionData = new List<SectionData>();
-            listSectionData = sectionTable.GetSectionDataList(tempChapterData.id);
+            List<SectionData> listSectionData = sectionTable.GetSectionDataList(tempChapterData.id);
             PartnerData tempPartnerData = null; 
             if (listSectionData.Count >0 && partnerNPCTable.dicTableData.ContainsKey(listSectionData[0].reqId))
             {
