@@ -284,18 +284,16 @@ public partial class ZalvanoLoginManager : MonoBehaviour
             }
             else
             {
-                object jsonResponse;
+                Block block;
+                RankingData rankingData = null;
                 try
                 {
                     // a block answer is the one with a block field
-                    Block block = JsonConvert.DeserializeObject<Block>(www.downloadHandler.text);
-                    if (block.block != null)
+                    block = JsonConvert.DeserializeObject<Block>(www.downloadHandler.text);
+                    if (block.block == null)
                     {
-                        jsonResponse = block;
-                    }
-                    else
-                    {
-                        jsonResponse = JsonConvert.DeserializeObject<RankingData>(www.downloadHandler.text);
+                        block = null;
+                        rankingData = JsonConvert.DeserializeObject<RankingData>(www.downloadHandler.text);
                     }
                 }
                 catch
@@ -304,7 +302,7 @@ public partial class ZalvanoLoginManager : MonoBehaviour
                     callback.Invoke(false, null, null);
                     yield break;
                 }
-                callback.Invoke(true, jsonResponse as RankingData, jsonResponse as Block);
+                callback.Invoke(true, rankingData, block);
             }
         }
     }

@@ -55,6 +55,18 @@ public abstract class GameTestBase : IDisposable {
         return UIManager.instance.UIParent.GetComponentsInChildren<T>(true);
     }
 
+    // the newest screen of the type under the UI parent
+    protected static T Last<T>() where T : Component {
+        T found = null;
+        foreach (Transform t in UIManager.instance.UIParent) {
+            T c = t.GetComponent<T>();
+            if (c != null) {
+                found = c;
+            }
+        }
+        return found;
+    }
+
     // opens a screen as its caller does and runs a frame so that it is set up
     protected static T Open<T>(string path, Action<T> setup = null) where T : ZalvanoUIBase {
         T screen = null;

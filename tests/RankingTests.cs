@@ -60,22 +60,6 @@ public class RankingTests : GameTestBase {
         Assert.True(until(), "condition not reached");
     }
 
-    // the last open screen of the type
-    private static T Find<T>() where T : Component {
-        Transform parent = UIManager.instance.UIParent;
-        for (int i = parent.childCount - 1; i >= 0; i--) {
-            T ui = parent.GetChild(i).GetComponent<T>();
-            if (ui != null) {
-                return ui;
-            }
-        }
-        return null;
-    }
-
-    private static string Text(string id) {
-        return LocalizationManager.instance.GetString(id);
-    }
-
     private static int LogCount(string part) {
         return EngineHost.Log.Count(x => x.Contains(part));
     }
@@ -122,9 +106,9 @@ public class RankingTests : GameTestBase {
         ZalvanoPlayerData.instance.RankingScores[2] = 70;
 
         RankingTopUI top = Open<RankingTopUI>("UI/ui_rankingTop", (ui) => ui.Setup(RankingTopUI.RankingCheckState.CreateID));
-        RankingFirstUI first = Find<RankingFirstUI>();
+        RankingFirstUI first = Last<RankingFirstUI>();
         Assert.NotNull(first);
-        Assert.Null(Find<RankingInputUI>());
+        Assert.Null(Last<RankingInputUI>());
         top.OnClickCloseBtn();
         Frames(30);
         Assert.True(top != null);
@@ -132,13 +116,13 @@ public class RankingTests : GameTestBase {
         first.OnClickCloseBtn();
         Frames(1);
         Assert.Equal(1, PlayerPrefs.GetInt(KEY_READ_FIRST_RULE, 0));
-        RankingInputUI input = Find<RankingInputUI>();
+        RankingInputUI input = Last<RankingInputUI>();
         input.inputName.text = "Tester";
         input.OnClickConfirmBtn();
         Frames(1);
         Assert.Equal("Tester", ZalvanoPlayerData.instance.RankId);
 
-        RankingFlagUI flag = Find<RankingFlagUI>();
+        RankingFlagUI flag = Last<RankingFlagUI>();
         Assert.Equal("flag_2", flag.imgFlags[2].sprite.texture.name);
         flag.OnClickFlagBtn(2);
         Assert.Equal("2", ZalvanoPlayerData.instance.RankFlag);
@@ -154,7 +138,7 @@ public class RankingTests : GameTestBase {
         Assert.Equal(70, me.score);
         Assert.Equal(ZalvanoPlayerData.instance.GetPlayerPower(), me.power);
         Assert.Equal(ZalvanoPlayerData.instance.GetCurrentCharacterData().Level, me.lv);
-        Until(() => Find<InterConectUI>() == null);
+        Until(() => Last<InterConectUI>() == null);
 
         Close(top);
         Assert.NotEqual(string.Empty, PlayerPrefs.GetString(KEY_TIME_OF_GET, string.Empty));
@@ -180,7 +164,7 @@ public class RankingTests : GameTestBase {
         Transform trophy = units[2].transform.GetChild(units[2].transform.childCount - 1);
         Assert.StartsWith("RankingIcon2", trophy.name);
         Assert.Equal("3", trophy.GetComponent<Text>().text);
-        Assert.EndsWith(Text("UI_RANKIING_NOW_RANK") + "3", top.textGropup.text);
+        Assert.EndsWith(L("UI_RANKIING_NOW_RANK") + "3", top.textGropup.text);
         Assert.Contains(string.Format(LocalizationManager.instance.GetString("UI_RANKING_GROUP", true), "1"), top.textGropup.text);
     }
 
@@ -209,8 +193,8 @@ public class RankingTests : GameTestBase {
         PlayerPrefs.SetInt(KEY_TREASURE_OFFSET, 2);
 
         RankingTopUI top = ShowRankingTab();
-        Until(() => Find<CommonInfoUI>() != null);
-        Assert.Equal(Text("RANKING_BLOCK_TITLE") + ZalvanoPlayerData.instance.RankUid, Find<CommonInfoUI>().textTitle.text);
+        Until(() => Last<CommonInfoUI>() != null);
+        Assert.Equal(L("RANKING_BLOCK_TITLE") + ZalvanoPlayerData.instance.RankUid, Last<CommonInfoUI>().textTitle.text);
         Frames(60);
         Assert.Equal(0, top.topUnitParent.childCount);
         Assert.Equal(-1, PlayerPrefs.GetInt(KEY_TREASURE_OFFSET, 0));
@@ -240,7 +224,7 @@ public class RankingTests : GameTestBase {
         Until(() => LogCount("DayChangeCheck fail.") >= 2);
         Up();
         Until(() => top.progressUnitParent.childCount == 5);
-        Until(() => Find<InterConectUI>() == null);
+        Until(() => Last<InterConectUI>() == null);
         Close(top);
     }
 
@@ -280,28 +264,28 @@ public class RankingTests : GameTestBase {
         RankingTopUI top = OpenTop();
 
         Assert.Equal("2000", top.textScore.text);
-        Assert.Equal(Text("TREASURE_NAME_2"), top.textTreasureName.text);
-        Assert.Equal(string.Format(Text("UI_RANKING_TRIAL_NEXT_UNLOCK"), 3000), top.textNextTreasure.text);
+        Assert.Equal(L("TREASURE_NAME_2"), top.textTreasureName.text);
+        Assert.Equal(string.Format(L("UI_RANKING_TRIAL_NEXT_UNLOCK"), 3000), top.textNextTreasure.text);
         Assert.Equal("x200", top.textRewradCounts[0].text);
         Assert.Equal("x3", top.textRewradCounts[1].text);
         Assert.Equal("treasure_2", top.imageTreasure.sprite.texture.name);
         RankingProgressUnit[] units = Enumerable.Range(0, 5).Select(i => top.progressUnitParent.GetChild(i).GetComponent<RankingProgressUnit>()).ToArray();
         Assert.Equal(new[] { "1200", "800", "0", "0", "0" }, units.Select(x => x.textScore.text));
-        Assert.Equal(Text("TRIAL_NAME_2"), units[1].textName.text);
+        Assert.Equal(L("TRIAL_NAME_2"), units[1].textName.text);
         Assert.True(units[0].textLevels[1].gameObject.activeSelf);
         Assert.False(units[1].textLevels[1].gameObject.activeSelf);
         Assert.True(top.btnOpenTreasure.interactable);
 
         long violet = ZalvanoPlayerData.instance.Violet;
         top.OnClickOpenTreasureBtn();
-        Until(() => Find<CommonInfoUI>() != null);
-        Find<CommonInfoUI>().OnClickYesBtn();
-        Until(() => Find<RankingRewardUI>() != null && Find<RankingRewardUI>().btnConfirm.interactable);
+        Until(() => Last<CommonInfoUI>() != null);
+        Last<CommonInfoUI>().OnClickYesBtn();
+        Until(() => Last<RankingRewardUI>() != null && Last<RankingRewardUI>().btnConfirm.interactable);
         Assert.Equal(violet + 200, (long)ZalvanoPlayerData.instance.Violet);
         Assert.Equal(3, ZalvanoPlayerData.instance.GetItemCount(302));
         Assert.True(ZalvanoPlayerData.instance.AlreadyOpenTodayTreasure);
         Assert.False(top.btnOpenTreasure.interactable);
-        Find<RankingRewardUI>().OnClickCloseBtn();
+        Last<RankingRewardUI>().OnClickCloseBtn();
         Close(top);
 
         top = OpenTop();
@@ -320,8 +304,8 @@ public class RankingTests : GameTestBase {
         foreach (var (score, name, next, canOpen) in cases) {
             ZalvanoPlayerData.instance.RankingScores[0] = score;
             RankingTopUI top = OpenTop();
-            Assert.Equal(Text(name), top.textTreasureName.text);
-            Assert.Equal(next == 0 ? string.Empty : string.Format(Text("UI_RANKING_TRIAL_NEXT_UNLOCK"), next), top.textNextTreasure.text ?? string.Empty);
+            Assert.Equal(L(name), top.textTreasureName.text);
+            Assert.Equal(next == 0 ? string.Empty : string.Format(L("UI_RANKING_TRIAL_NEXT_UNLOCK"), next), top.textNextTreasure.text ?? string.Empty);
             Assert.Equal(canOpen, top.btnOpenTreasure.interactable);
             Close(top);
         }
@@ -343,10 +327,10 @@ public class RankingTests : GameTestBase {
         long violet = ZalvanoPlayerData.instance.Violet;
 
         RankingTopUI top = OpenTop();
-        Until(() => Find<RankingRankRewardUI>() != null && Find<RankingRankRewardUI>().btnConfirm.interactable);
+        Until(() => Last<RankingRankRewardUI>() != null && Last<RankingRankRewardUI>().btnConfirm.interactable);
 
-        RankingRankRewardUI reward = Find<RankingRankRewardUI>();
-        Assert.Equal(string.Format(Text("RANKING_GET_REWARD_TITLE_RANK"), 2), reward.textTitle.text);
+        RankingRankRewardUI reward = Last<RankingRankRewardUI>();
+        Assert.Equal(string.Format(L("RANKING_GET_REWARD_TITLE_RANK"), 2), reward.textTitle.text);
         Assert.Equal(violet + 300, (long)ZalvanoPlayerData.instance.Violet);
         Assert.Equal(3, ZalvanoPlayerData.instance.GetItemCount(302));
         Assert.Equal(-1, PlayerPrefs.GetInt(KEY_TREASURE_OFFSET, 0));
@@ -367,8 +351,8 @@ public class RankingTests : GameTestBase {
         Until(() => rule.unitParent.childCount == 5);
         RankingRuleUnit first = rule.unitParent.GetChild(0).GetComponent<RankingRuleUnit>();
         RankingRuleUnit second = rule.unitParent.GetChild(1).GetComponent<RankingRuleUnit>();
-        Assert.Equal(string.Format(Text("UI_RANKING_FINAL_RANK"), "1"), first.textRank.text);
-        Assert.Equal(string.Format(Text("UI_RANKING_FINAL_RANK"), "2~10"), second.textRank.text);
+        Assert.Equal(string.Format(L("UI_RANKING_FINAL_RANK"), "1"), first.textRank.text);
+        Assert.Equal(string.Format(L("UI_RANKING_FINAL_RANK"), "2~10"), second.textRank.text);
         Assert.Equal("Platnum Trophy", first.textTrophyName.text);
         Assert.StartsWith("RankingIcon1", first.trophyPos.GetChild(0).name);
         Assert.Equal(new[] { "x 500", "x 10000", "x 5" }, first.textRewardCount.Select(x => x.text));
@@ -378,7 +362,7 @@ public class RankingTests : GameTestBase {
         RankingTrialRuleUI trialRule = Open<RankingTrialRuleUI>("UI/ui_rankingTrialRule", (ui) => ui.Setup());
         Until(() => trialRule.unitParent.childCount == 3);
         RankingTrialRuleUnit top = trialRule.unitParent.GetChild(0).GetComponent<RankingTrialRuleUnit>();
-        Assert.Equal(Text("TREASURE_NAME_3"), top.textTreasureName.text);
+        Assert.Equal(L("TREASURE_NAME_3"), top.textTreasureName.text);
         Assert.Equal("treasure_3", top.imageTreasure.sprite.texture.name);
         Assert.Equal(new[] { "x 300", "x 2", "x 5000" }, top.textRewardCount.Select(x => x.text));
     }
@@ -402,9 +386,9 @@ public class RankingTests : GameTestBase {
         int completes = 0;
         EventManager.instance.RegisterEvent(EventManager.EventID.BattleShowQuestClearComplete, (args) => completes++);
         EventManager.instance.SendEvent(EventManager.EventID.BattleShowQuestClear);
-        Until(() => Find<RankingScoreUI>() != null);
+        Until(() => Last<RankingScoreUI>() != null);
 
-        RankingScoreUI score = Find<RankingScoreUI>();
+        RankingScoreUI score = Last<RankingScoreUI>();
         Assert.Equal("1200", score.textScore.text);
         Assert.True(score.imageNewScore.activeSelf);
         Assert.False(score.imageScore.activeSelf);
@@ -427,8 +411,8 @@ public class RankingTests : GameTestBase {
         RankingManager.instance.RegisterEvent(trial);
 
         EventManager.instance.SendEvent(EventManager.EventID.RetireUiBossBtn);
-        Until(() => Find<RankingScoreUI>() != null);
-        RankingScoreUI score = Find<RankingScoreUI>();
+        Until(() => Last<RankingScoreUI>() != null);
+        RankingScoreUI score = Last<RankingScoreUI>();
         Assert.Equal("40", score.textScore.text);
         Assert.True(score.imageScore.activeSelf);
         Assert.Equal(5000, ZalvanoPlayerData.instance.RankingScores[1]);

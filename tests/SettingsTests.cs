@@ -24,18 +24,6 @@ public class SettingsTests : GameTestBase {
     }
 
     #region helpers
-    // the newest screen of the type under the UI parent
-    static T Last<T>() where T : Component {
-        T found = null;
-        foreach (Transform t in UIManager.instance.UIParent) {
-            T c = t.GetComponent<T>();
-            if (c != null) {
-                found = c;
-            }
-        }
-        return found;
-    }
-
     // runs frames until every connecting overlay has closed
     static void WaitOverlay() {
         Frames(() => Last<InterConectUI>() == null);

@@ -16,10 +16,6 @@ public class ShopTests : GameTestBase {
     static ShopTable Shop => TableManager.instance.GetLoadedTable<ShopTable>("shop");
     static Dictionary<string, ShopVioletData> Violets => TableManager.instance.GetLoadedTable<ShopVioletTable>("shop_violet").dicTableData;
 
-    static T Opened<T>() where T : Component {
-        return UIManager.instance.UIParent.GetComponentsInChildren<T>(true).LastOrDefault();
-    }
-
     static int Row(string id) {
         return Shop.GetAllShopData().FindIndex(x => x.id == id);
     }
@@ -49,9 +45,9 @@ public class ShopTests : GameTestBase {
 
     static ShopPackWindowUI OpenPack(ShopUI shop, string id) {
         shop.listShopItemUI[Row(id)].OnClickBanner();
-        Frames(() => Opened<ShopPackWindowUI>() != null);
+        Frames(() => Last<ShopPackWindowUI>() != null);
         Frames(3);
-        return Opened<ShopPackWindowUI>();
+        return Last<ShopPackWindowUI>();
     }
 
     static JObject Saved() {
@@ -168,7 +164,7 @@ public class ShopTests : GameTestBase {
         Assert.False(shop.imageBlocker.activeSelf);
         Assert.Equal(2 * (long)data.violet, (long)Player.Violet);
         Assert.Contains(data.id, Player.FirstPurchasedViolet);
-        Assert.NotNull(Opened<ThankYouUI>());
+        Assert.NotNull(Last<ThankYouUI>());
         Assert.True(Player.IsFirstPurchase);
         Assert.NotNull(Player.GetUnlockPartnerData(502));
         Assert.Equal(2 * (long)data.violet, (long)Saved()["Violet"]);
@@ -186,14 +182,14 @@ public class ShopTests : GameTestBase {
 
         item.OnCLickItemBtn();
         Frames(3);
-        Opened<ThankYouUI>().OnClickCloseBtn();
+        Last<ThankYouUI>().OnClickCloseBtn();
         Seconds(1);
         item.OnCLickItemBtn();
         Frames(3);
         Assert.Equal(3 * v, (long)Player.Violet);
         // the thank-you is for the very first purchase: then the success dialog
-        Assert.Null(Opened<ThankYouUI>());
-        Assert.Equal(L("UI_SHOP_PURCHASE_SUCCESS"), Opened<CommonInfoUI>().textTitle.text);
+        Assert.Null(Last<ThankYouUI>());
+        Assert.Equal(L("UI_SHOP_PURCHASE_SUCCESS"), Last<CommonInfoUI>().textTitle.text);
 
         Assert.False(Player.CanSkipAd);
         skip.OnCLickItemBtn();
@@ -212,7 +208,7 @@ public class ShopTests : GameTestBase {
         Assert.True(shop.imageBlocker.activeSelf);
         Frames(3);
         Assert.False(shop.imageBlocker.activeSelf);
-        CommonInfoUI dialog = Opened<CommonInfoUI>();
+        CommonInfoUI dialog = Last<CommonInfoUI>();
         Assert.Equal("Purchase Failed", dialog.textTitle.text);
         Assert.Equal(ResultCode.PaymentDeclined.ToString(), dialog.textMsg.text);
         Assert.Equal(0, (long)Player.Violet);
@@ -225,9 +221,9 @@ public class ShopTests : GameTestBase {
         pack.OnClickPackWindowBtnBuy();
         Assert.True(pack.goBlocker.activeSelf);
         Frames(3);
-        Assert.Equal("Purchase Failed", Opened<CommonInfoUI>().textTitle.text);
+        Assert.Equal("Purchase Failed", Last<CommonInfoUI>().textTitle.text);
         Seconds(1);
-        Assert.Null(Opened<ShopPackWindowUI>());
+        Assert.Null(Last<ShopPackWindowUI>());
         Assert.False(Player.MoonMoon);
         Assert.Equal(0, (long)Player.SP);
         Assert.Empty(Player.ListPartnerData);
@@ -263,10 +259,10 @@ public class ShopTests : GameTestBase {
         Assert.Contains(Player.ListEquipData, x => x.id == int.Parse(row.weapon_0));
         Assert.True(Player.Modea);
         Assert.Equal(partnerId, Player.CurrentPartnerID);
-        Assert.Equal(partner.skill1name, Opened<SkillUnlockUI>().textName.text);
+        Assert.Equal(partner.skill1name, Last<SkillUnlockUI>().textName.text);
         Assert.True((bool)Saved()["Modea"]);
         Seconds(1);
-        Assert.Null(Opened<ShopPackWindowUI>());
+        Assert.Null(Last<ShopPackWindowUI>());
         Assert.False(shop.listShopItemUI[Row(MODEA)].gameObject.activeSelf);
     }
 
@@ -290,15 +286,15 @@ public class ShopTests : GameTestBase {
 
         pack.OnClickOpenChestPorportionUI();
         Frames(3);
-        Assert.Equal(L("PROPORTION_CHEST_RATE_TITLE"), Opened<ChestProportionUI>().grid.GetComponentsInChildren<ChestProportionUIItem>()[0].textTitle.text);
-        Opened<ChestProportionUI>().OnClickCloseBtn();
+        Assert.Equal(L("PROPORTION_CHEST_RATE_TITLE"), Last<ChestProportionUI>().grid.GetComponentsInChildren<ChestProportionUIItem>()[0].textTitle.text);
+        Last<ChestProportionUI>().OnClickCloseBtn();
         Seconds(1);
 
         // violet short: a message whose yes opens the violet shop
         pack.OnClickPackWindowBtnBuy();
         Frames(1);
-        Assert.Equal(LocalizationManager.instance.GetString("SHOP_CHEST_VIOLET_NOT_ENOUGH", true), Opened<CommonInfoUI>().textMsg.text);
-        Opened<CommonInfoUI>().OnClickYesBtn();
+        Assert.Equal(LocalizationManager.instance.GetString("SHOP_CHEST_VIOLET_NOT_ENOUGH", true), Last<CommonInfoUI>().textMsg.text);
+        Last<CommonInfoUI>().OnClickYesBtn();
         Seconds(1);
         Assert.True(shop.layoutViolet.activeSelf);
         Assert.False(pack.gameObject.activeSelf);
@@ -309,7 +305,7 @@ public class ShopTests : GameTestBase {
         pack = OpenPack(shop, ShopTable.ID_COST_VIOLET);
         pack.OnClickPackWindowBtnBuy();
         Frames(3);
-        Assert.NotNull(Opened<ShopChestUI>());
+        Assert.NotNull(Last<ShopChestUI>());
         Assert.Equal(1000 - ZalvanoDefineScriptableObject.instance.gachaCost, (long)Player.Violet);
         Assert.Equal(1, Player.GetChestConutByGroup(1));
         Assert.False(pack.layouts[1].activeSelf);
@@ -325,19 +321,19 @@ public class ShopTests : GameTestBase {
         ShopPackWindowUI pack = OpenPack(shop, ShopTable.ID_COST_VIOLET_LIMIT);
         pack.OnClickPackWindowBtnBuy();
         Frames(1);
-        Assert.Equal(L("SHOP_CHEST_IS_BATTLE_BOSS"), Opened<CommonInfoUI>().textMsg.text);
-        Assert.Null(Opened<ShopChestUI>());
-        Opened<CommonInfoUI>().OnClickYesBtn();
+        Assert.Equal(L("SHOP_CHEST_IS_BATTLE_BOSS"), Last<CommonInfoUI>().textMsg.text);
+        Assert.Null(Last<ShopChestUI>());
+        Last<CommonInfoUI>().OnClickYesBtn();
         Seconds(1);
 
         // the limit row draws from chest group 2
         shop.IsBattleBoss = false;
         pack.OnClickPackWindowBtnBuy();
         Frames(3);
-        Assert.NotNull(Opened<ShopChestUI>());
+        Assert.NotNull(Last<ShopChestUI>());
         Assert.Equal(1, Player.GetChestConutByGroup(2));
         Assert.Equal(0, Player.GetChestConutByGroup(1));
-        Opened<ShopChestUI>().OnClickCloseBtn();
+        Last<ShopChestUI>().OnClickCloseBtn();
         Seconds(1);
         Assert.True(pack.layouts[1].activeSelf);
         pack.OnClickPackWindowBtnClose();
@@ -349,7 +345,7 @@ public class ShopTests : GameTestBase {
         pack = OpenPack(shop, ShopTable.ID_COST_VIOLET);
         pack.OnClickPackWindowBtnBuy();
         Frames(3);
-        Assert.NotNull(Opened<ShopChestUI>());
+        Assert.NotNull(Last<ShopChestUI>());
         Assert.Equal(violet, (long)Player.Violet);
         Assert.True(UIManager.instance.StopUseBackBtn);
     }
@@ -374,7 +370,7 @@ public class ShopTests : GameTestBase {
         Assert.True(Player.MoonMoon);
         Assert.False(Player.Modea);
         Assert.Equal(moonmoonId, Player.CurrentPartnerID);
-        Assert.NotNull(Opened<SkillUnlockUI>());
+        Assert.NotNull(Last<SkillUnlockUI>());
         Assert.Empty(Player.ListRestoration);
         Assert.Empty((JArray)Saved()["ListRestoration"]);
         Assert.True((bool)Saved()["MoonMoon"]);
